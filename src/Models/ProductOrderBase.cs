@@ -1,0 +1,27 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.ExceptionServices;
+using Zodiac.ViewModels;
+
+namespace Zodiac.Models
+{
+    /// <summary>
+    /// Exceptions thrown by handlers are logged to the console and not rethrown, so property
+    /// setters always finish.
+    /// </summary>
+    public class ProductOrderBase : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler? PropertyChanged;
+        public void OnPropertyChanged(string name)
+        {
+            try
+            {
+                this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+            }
+            catch (Exception er)
+            {
+                vmConsole.fnConsoleMessageAdd("Exception in Zodiac, Models.ProductOrder [OnPropertyChanged()] --> " + er.ToString());
+            }
+        }
+    }
+}
