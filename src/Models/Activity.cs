@@ -1,6 +1,4 @@
-using DataAccess;
 using System.Collections.Generic;
-using Zodiac.Classes;
 using Zodiac.ViewModels;
 
 namespace Zodiac.Models

@@ -6,7 +6,6 @@ using System.Net.NetworkInformation;
 using System.Runtime;
 using System.Security.Cryptography;
 using System.Windows.Controls;
-using System.Data.OleDb;
 using System.Windows;
 using Zodiac.ViewModels;
 

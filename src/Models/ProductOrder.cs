@@ -1,5 +1,3 @@
-using DataAccess;
-using Zodiac.Classes;
 using Zodiac.ViewModels;
 
 namespace Zodiac.Models

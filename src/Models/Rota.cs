@@ -1,9 +1,6 @@
-using DataAccess;
-using Google.Apis.Logging;
 using Microsoft.Win32;
 using System.Runtime.ExceptionServices;
 using System.Windows;
-using Zodiac.Classes;
 using Zodiac.ViewModels;
 
 namespace Zodiac.Models

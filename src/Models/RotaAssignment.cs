@@ -1,7 +1,4 @@
-using DataAccess;
-using Microsoft.Win32.TaskScheduler;
 using System.Windows;
-using Zodiac.Classes;
 using Zodiac.ViewModels;
 
 namespace Zodiac.Models

@@ -1,7 +1,3 @@
-using DataAccess;
-using Google.Apis.Logging;
-using Microsoft.Win32.TaskScheduler;
-using Zodiac.Classes;
 using Zodiac.ViewModels;
 
 namespace Zodiac.Models

@@ -1,9 +1,5 @@
-using DataAccess;
-using Google.Apis.Logging;
-using Microsoft.Win32.TaskScheduler;
 using System.Collections.Generic;
 using System.Windows;
-using Zodiac.Classes;
 using Zodiac.ViewModels;
 
 namespace Zodiac.Models

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Zodiac.Views;
 using Zodiac.Models;
 using Zodiac.ViewModels;
-using Zodiac.Services;
 
 namespace Zodiac.Views
 {
