@@ -1,16 +1,11 @@
-using System.ComponentModel;
+using Zodiac.Lib.Helpers;
 
 namespace Zodiac.Models
 {
     /// <summary>
     /// Unlike the other model bases, exceptions thrown by handlers here reach the caller.
     /// </summary>
-    public class BasePageHomeModel : INotifyPropertyChanged
+    public class BasePageHomeModel : BaseViewModel
     {
-        public event PropertyChangedEventHandler? PropertyChanged;
-        public void OnPropertyChanged(string name)
-        {
-            this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-        }
     }
 }

@@ -1,0 +1,25 @@
+using System;
+using System.ComponentModel;
+using Zodiac.ViewModels;
+
+namespace Zodiac.Models
+{
+    /// <summary>
+    /// Handler exceptions are logged to the console and swallowed, so the raising setter finishes.
+    /// </summary>
+    class ScheduleDetailBase : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler? PropertyChanged;
+        public void OnPropertyChanged(string name)
+        {
+            try
+            {
+                this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+            }
+            catch (Exception er)
+            {
+                vmConsole.fnConsoleMessageAdd("Exception in Zodiac, Models.ScheduleDetailBase [OnPropertyChanged()] --> " + er.ToString());
+            }
+        }
+    }
+}
