@@ -23,6 +23,11 @@ namespace Zodiac.Code
         {
             get
             {
+                // ZODIAC_SERVER_URL, when set, points the client at another server, such as the
+                // stand-in under stubs/ZodiacServer (e.g. http://127.0.0.1:5080).
+                string sServerURL = Environment.GetEnvironmentVariable("ZODIAC_SERVER_URL");
+                if (!string.IsNullOrEmpty(sServerURL))
+                    return sServerURL.TrimEnd('/');
                 if (sDevelopmentMode == "Production")
                     return "https://www.app-server.example";
                 else
@@ -553,7 +558,7 @@ namespace Zodiac.Code
             MultipartFormDataContent form = new MultipartFormDataContent();
             try
             {
-                HttpResponseMessage vResponse = await oHttpClient.PostAsync("http://www.app-server.example/Helpers/InternetConnected", form);
+                HttpResponseMessage vResponse = await oHttpClient.PostAsync(BaseDomainURL + "/Helpers/InternetConnected", form);
                 if (vResponse.StatusCode == HttpStatusCode.OK)
                 {
                     return true;
