@@ -605,9 +605,12 @@ namespace Zodiac
                         }
 
                         break;
-                    // Logging off hides both role tabs, the client application menu and the status
-                    // bar row.
+                    // Logging off swaps the Account menu back to Log On, and hides both role tabs,
+                    // the client application menu and the status bar row.
                     case "LoggedOff":
+                        oMainWindow.menLoggedIn.Visibility = Visibility.Collapsed;
+                        oMainWindow.menLoggedOff.Visibility = Visibility.Visible;
+
                         // Collapsed.
                         oMainWindow.ribApplicationMenuClient.Visibility = Visibility.Collapsed;
                         oMainWindow.ribHomeTabClient.Visibility = Visibility.Collapsed;

@@ -43,12 +43,12 @@ namespace Zodiac.ViewModels
                     if (oReturnTimeZones.Element("Response").Element("Return").Value == "success")
                     {
                         List<XElement> oXElemsTimeZones = oReturnTimeZones.Element("Response").Element("DocumentElement").Elements("tblTimeZones").ToList();
+                        // A new fill replaces the earlier rows rather than repeating them.
+                        vmTimeZonesCountries.obcTimeZones.Clear();
                         if (oXElemsTimeZones.Count > 0)
                         {
                             foreach (XElement oXElem in oXElemsTimeZones)
                             {
-                                // Rows are appended and nothing clears the collection first, so a
-                                // second run repeats every time zone.
                                 vmTimeZonesCountries.obcTimeZones.Add(new GlobalTimeZones(oXElem.Element("colOffSet").Value, oXElem.Element("colTimeZone").Value));
                             }
                         }
@@ -69,13 +69,12 @@ namespace Zodiac.ViewModels
                     if (oReturnCountries.Element("Response").Element("Return").Value == "success")
                     {
                         List<XElement> oXElemsCountries = oReturnCountries.Element("Response").Element("DocumentElement").Elements("tblCountries").ToList();
+                        vmTimeZonesCountries.dicCountries.Clear();
                         if (oXElemsCountries.Count > 0)
                         {
                             foreach (XElement oXElem in oXElemsCountries)
                             {
-                                // Dictionary.Add throws on a repeated country code, which ends the
-                                // load in the catch without "Ready." being written.
-                                vmTimeZonesCountries.dicCountries.Add(oXElem.Element("colCountryCode").Value, oXElem.Element("colCountryName").Value);
+                                vmTimeZonesCountries.dicCountries.Add(new KeyValuePair<string, string>(oXElem.Element("colCountryCode").Value, oXElem.Element("colCountryName").Value));
                             }
                         }
                     }
@@ -105,7 +104,10 @@ namespace Zodiac.ViewModels
 
         internal static ObservableCollection<GlobalTimeZones> obcTimeZones = new ObservableCollection<GlobalTimeZones>();
 
-        internal static Dictionary<string, string> dicCountries = new Dictionary<string, string>();
+        /// <summary>
+        /// Country code and name pairs. Observable, so a bound list shows them once filled.
+        /// </summary>
+        internal static ObservableCollection<KeyValuePair<string, string>> dicCountries = new ObservableCollection<KeyValuePair<string, string>>();
 
     }
 }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Windows.Controls;
 
 using Zodiac.ViewModels;
+using Zodiac.Views.Dialogs;
 
 namespace Zodiac.Views
 {
@@ -39,6 +40,12 @@ namespace Zodiac.Views
         {
             try { await MainWindow.fnNavigate(new PageConsole()); }
             catch (Exception Ex) { vmConsole.fnConsoleMessageAdd("Exception in PageHelp, [fnNavigate()] --> " + Ex.Message); }
+        }
+
+        private void btnFeedBack_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            try { MainWindow.fnShowDialog(new WinFeedBack()); }
+            catch (Exception Ex) { vmConsole.fnConsoleMessageAdd("Exception in PageHelp, [btnFeedBack_Click()] --> " + Ex.Message); }
         }
     }
 }

@@ -219,7 +219,7 @@ namespace Zodiac.Views.Dialogs
                 }
                 else
                 {
-                    comRole.Items.Add("No Roles");
+                    comManager.Items.Add("No Managers");
                 }
             }
             catch (Exception ex)
