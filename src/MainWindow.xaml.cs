@@ -702,6 +702,7 @@ namespace Zodiac
 
         private void ribbtnHelp_Click(object sender, RoutedEventArgs e)
         {
+            fraCurrentPage.Navigate(new PageHelp());
         }
 
         private void ribbtnBack_Click(object sender, RoutedEventArgs e)

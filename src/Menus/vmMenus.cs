@@ -30,7 +30,8 @@ namespace Zodiac.Menus
         }
 
         /// <summary>
-        /// Cleared first, so a second log-in does not list the items twice.
+        /// Cleared first, so a second log-in does not list the items twice. Reads
+        /// vmClientLogin.EmailAddress, so it runs after the log-in has set it.
         /// </summary>
         internal static void fnMenuGet()
         {
@@ -38,11 +39,16 @@ namespace Zodiac.Menus
             {
                 obcMenu.Clear();
                 obcMenu.Add(new vmMenus("Home", "PageHome"));
-                obcMenu.Add(new vmMenus("Sites", "PageSite"));
-                obcMenu.Add(new vmMenus("Blocks", "PageBlock"));
-                obcMenu.Add(new vmMenus("Points", "PagePoint"));
-                obcMenu.Add(new vmMenus("Staff", "PageStaff"));
-                obcMenu.Add(new vmMenus("Schedule", "PageSchedule"));
+                // A client login holds an '@'. A staff login reaches its own pages through the
+                // staff ribbon tab, so it gets only Home and Exit here.
+                if (vmClientLogin.EmailAddress.Contains("@"))
+                {
+                    obcMenu.Add(new vmMenus("Sites", "PageSite"));
+                    obcMenu.Add(new vmMenus("Blocks", "PageBlock"));
+                    obcMenu.Add(new vmMenus("Points", "PagePoint"));
+                    obcMenu.Add(new vmMenus("Staff", "PageStaff"));
+                    obcMenu.Add(new vmMenus("Schedule", "PageSchedule"));
+                }
                 obcMenu.Add(new vmMenus("Exit", "PageExit"));
             }
             catch (Exception ex)

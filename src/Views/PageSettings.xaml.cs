@@ -171,6 +171,8 @@ namespace Zodiac.Views
                                 // on save, and Value is the description shown.
                                 comAuthenticationType.SelectedValuePath = "Key";
                                 comAuthenticationType.DisplayMemberPath = "Value";
+                                // Cleared first, as the page loads again each time it is shown.
+                                comAuthenticationType.Items.Clear();
 
                                 // Authentication types are fetched once and reused. Later loads
                                 // skip the request while the list has entries.

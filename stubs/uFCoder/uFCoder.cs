@@ -1,7 +1,8 @@
 // Stand-in for the uFR reader library (uFCoderMulti.uFCoder), which wraps the reader maker's
 // native DLL; on a real Windows install the maker's library replaces it. It holds only the members
 // that the Zodiac client calls, and simulates one reader with one NTAG213 tag in memory: pages are
-// written and read back, and the lock bytes make pages read-only as on a real tag.
+// written and read back, and the lock bytes make pages read-only as on a real tag. Each ReaderOpen
+// places a fresh blank tag on the reader, as a user places a new tag for each point.
 using System;
 
 namespace uFCoderMulti
@@ -52,6 +53,7 @@ namespace uFCoderMulti
 
         public static DL_STATUS ReaderOpen()
         {
+            arrTag = fnNewTag();
             bReaderOpen = true;
             return DL_STATUS.UFR_OK;
         }

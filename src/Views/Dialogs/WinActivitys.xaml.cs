@@ -187,6 +187,19 @@ namespace Zodiac.Views.Dialogs
                 vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, WinActivitys, [LoadDates()] --> " + ex.Message);
             }
         }
+        private void comDates_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            try
+            {
+                // The picked entry's Key (yyyy-MM-dd) becomes the date that Get posts.
+                if (this.comDates.SelectedValue != null)
+                    this.datActivity.SelectedDate = DateTime.Parse(this.comDates.SelectedValue.ToString());
+            }
+            catch (Exception ex)
+            {
+                vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, WinActivitys, [comDates_SelectionChanged()] --> " + ex.Message);
+            }
+        }
         private void datActivity_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
             this.lblSelectedDate.Content = this.datActivity.SelectedDate?.ToString("(ddd) dd MMMM yyyy");

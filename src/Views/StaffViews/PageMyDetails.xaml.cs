@@ -24,6 +24,11 @@ namespace Zodiac.Views.StaffViews
 			MainWindow.fnShowDialog(new WinStaffChangePassword());
 		}
 
+		private void btnAddStaff_Click(object sender, System.Windows.RoutedEventArgs e)
+		{
+			MainWindow.fnShowDialog(new WinStaffAddNew());
+		}
+
 		private void Page_Loaded(object sender, System.Windows.RoutedEventArgs e)
 		{
             // Runs on every Loaded, so the expiry is re-read each time the page is shown again.
