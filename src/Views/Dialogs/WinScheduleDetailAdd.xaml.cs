@@ -26,6 +26,13 @@ namespace Zodiac.Views.Dialogs
         /// </summary>
         static List<string> lisAuthenticationType = new List<string> { "In", "Ack", "Out" };
 
+        /// <summary>
+        /// Count the site and block selections, so only the reply to the latest one fills the
+        /// block or point list.
+        /// </summary>
+        int iBlocksRequest = 0;
+        int iPointsRequest = 0;
+
         #endregion
 
         #region Constructors
@@ -123,6 +130,7 @@ namespace Zodiac.Views.Dialogs
             oFormData = new MultipartFormDataContent();
             oXDocument = new XDocument();
             strResult = string.Empty;
+            int iRequest = ++iBlocksRequest;
 
             try
             {
@@ -164,6 +172,10 @@ namespace Zodiac.Views.Dialogs
                             strResult = await oHttpResponseMessage.Content.ReadAsStringAsync();
                         }
                         
+                        // A reply to an earlier site is dropped, so two sites' blocks never mix.
+                        if (iRequest != iBlocksRequest)
+                            return;
+
                         // The reply body is parsed whatever the HTTP status. A body that is not
                         // XML throws here and goes to the catch below.
                         oXDocument = XDocument.Parse(strResult);
@@ -239,6 +251,7 @@ namespace Zodiac.Views.Dialogs
             oFormData = new MultipartFormDataContent();
             oXDocument = new XDocument();
             strResult = string.Empty;
+            int iRequest = ++iPointsRequest;
 
             try
             {
@@ -275,6 +288,10 @@ namespace Zodiac.Views.Dialogs
                             strResult = await oHttpResponseMessage.Content.ReadAsStringAsync();
                         }
                         
+                        // A reply to an earlier block is dropped, so two blocks' points never mix.
+                        if (iRequest != iPointsRequest)
+                            return;
+
                         oXDocument = XDocument.Parse(strResult);
 
                         // Same reply contract as the block request, with rows named tblPoints.
@@ -351,7 +368,8 @@ namespace Zodiac.Views.Dialogs
             {
                 // A failing combo gets a red border, and a passing one goes back to gray. The
                 // thickness set for a failure stays in place after that.
-                if (comSelectSite.SelectedIndex < 0)
+                // A "-0" placeholder (no site, block or point data) counts as no selection.
+                if (comSelectSite.SelectedIndex < 0 || (string)comSelectSite.SelectedValue == "-0")
                 {
                     comSelectSite.BorderBrush = Brushes.Red;
                     comSelectSite.BorderThickness = new Thickness(1, 1, 1, 1);
@@ -365,7 +383,7 @@ namespace Zodiac.Views.Dialogs
                     comSelectSite.BorderBrush = Brushes.Gray;
                 }
 
-                if (comSelectBlock.SelectedIndex < 0)
+                if (comSelectBlock.SelectedIndex < 0 || (string)comSelectBlock.SelectedValue == "-0")
                 {
                     comSelectBlock.BorderBrush = Brushes.Red;
                     comSelectBlock.BorderThickness = new Thickness(1, 1, 1, 1);
@@ -377,7 +395,7 @@ namespace Zodiac.Views.Dialogs
                     comSelectBlock.BorderBrush = Brushes.Gray;
                 }
 
-                if (comSelectPoint.SelectedIndex < 0)
+                if (comSelectPoint.SelectedIndex < 0 || (string)comSelectPoint.SelectedValue == "-0")
                 {
                     comSelectPoint.BorderBrush = Brushes.Red;
                     comSelectPoint.BorderThickness = new Thickness(1, 1, 1, 1);
@@ -439,8 +457,6 @@ namespace Zodiac.Views.Dialogs
                     oFormData.Add(new StringContent(comAuthenticationType.SelectedValue.ToString()), "txtAuthenticationType");
                     oFormData.Add(new StringContent(comSelectSite.SelectedValue.ToString()), "txtAutoNumberSite");
                     oFormData.Add(new StringContent(comSelectBlock.SelectedValue.ToString()), "txtAutoNumberBlock");
-                    // A "-0" placeholder picked in any of the three lists is posted like a real
-                    // number.
                     oFormData.Add(new StringContent(comSelectPoint.SelectedValue.ToString()), "txtAutoNumberPoint");
                     
                     if (vmClientLogin.EmailAddress.Contains("@") == true)    //email means client
@@ -500,9 +516,10 @@ namespace Zodiac.Views.Dialogs
 
                             break;
 
+                        // Any other Return value is a failed save, shown to the user with Return as
+                        // the title.
                         default:
-                            KeyValuePair<string, string> oDefaultPair = new KeyValuePair<string, string>("-0", "No Point Data");
-                            comSelectPoint.Items.Add(oDefaultPair);
+                            MessageBox.Show(oXDocument.Element("Response").Element("Message").Value, oXDocument.Element("Response").Element("Return").Value);
                             break;
                     }
                 }

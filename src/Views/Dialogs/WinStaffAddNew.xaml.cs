@@ -86,8 +86,9 @@ namespace Zodiac.Views.Dialogs
                 {
                     txtDescription.BorderBrush = System.Windows.Media.Brushes.Gray;
                 }
-                // The manager is not validated, so a staff member may be saved without one.
-                if (comRole.SelectedIndex < 0)
+                // The manager is not validated, so a staff member may be saved without one. The
+                // "No Roles" placeholder is a plain string with no Key, so it counts as no role.
+                if (comRole.SelectedIndex < 0 || comRole.SelectedValue == null)
                 {
                     sEntryErrors += "Please select a Role from the drop down list.\r\n\r\n";
                     comRole.BorderBrush = System.Windows.Media.Brushes.Red;
@@ -108,9 +109,9 @@ namespace Zodiac.Views.Dialogs
                 if (sEntryErrors == string.Empty)
                 {
                     newStaffDetailsAdd.Add("txtUsernameSelected", txtUsername.Text.Trim());
-                    // The password is trimmed before sending, so leading and trailing spaces are
-                    // dropped.
-                    newStaffDetailsAdd.Add("txtUserPassword", txtPassword.Password.Trim());
+                    // The password is sent as typed, as the login sends it, so leading and trailing
+                    // spaces are kept.
+                    newStaffDetailsAdd.Add("txtUserPassword", txtPassword.Password);
                     newStaffDetailsAdd.Add("txtFirstName", txtFirstName.Text.Trim());
                     newStaffDetailsAdd.Add("txtLastName", txtLastName.Text.Trim());
                     newStaffDetailsAdd.Add("txtDescription", txtDescription.Text.Trim());

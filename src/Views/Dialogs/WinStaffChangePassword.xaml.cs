@@ -13,7 +13,7 @@ namespace Zodiac.Views.Dialogs
 {
     public partial class WinStaffChangePassword : Window
     {
-        static NameValueCollection _nvcParam = new NameValueCollection();
+        NameValueCollection _nvcParam = new NameValueCollection();
 
         public WinStaffChangePassword()
         {
@@ -112,8 +112,8 @@ namespace Zodiac.Views.Dialogs
                         vmClientLogin.Password = txtPasswordNew1.Password;
 
                         string strPayLoadClient = "<Login>";
-                        strPayLoadClient += "<EmailAddress>" + txtUsername.Text.Trim() + "</EmailAddress>";
-                        strPayLoadClient += "<Password>" + txtPasswordNew1.Password + "</Password>";
+                        strPayLoadClient += "<EmailAddress>" + System.Security.SecurityElement.Escape(txtUsername.Text.Trim()) + "</EmailAddress>";
+                        strPayLoadClient += "<Password>" + System.Security.SecurityElement.Escape(txtPasswordNew1.Password) + "</Password>";
                         strPayLoadClient += "</Login>";
 
                         XDocument oDocPayLoad = XDocument.Load(MainWindow.CredentialData);
@@ -125,7 +125,7 @@ namespace Zodiac.Views.Dialogs
 
                         //It's a dialog for display then restart now after changed the password.
                         if (_nvcParam.AllKeys.Contains("txtUsername")) {
-                            MainWindow.fnGoToRoot();
+                            await MainWindow.fnGoToRoot();
                             await Task.Delay(500);
                             await ZodiacClient.fnStartup();
                         }

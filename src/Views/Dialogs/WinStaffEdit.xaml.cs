@@ -93,7 +93,8 @@ namespace Zodiac.Views.Dialogs
                     txtDescription.BorderBrush = Brushes.Gray;
                 }
 
-                if (comRole.SelectedIndex < 0) {
+                // The "No Roles" placeholder is a plain string with no Key, so it counts as no role.
+                if (comRole.SelectedIndex < 0 || comRole.SelectedValue == null) {
                     strInvalidEntries += "Please select a Role from the drop down list.\r\n\r\n";
                     comRole.BorderBrush = Brushes.Red;
                 }
@@ -111,7 +112,7 @@ namespace Zodiac.Views.Dialogs
 
                 if (strInvalidEntries == string.Empty) {
                     fsdParams.Add("txtUsernameSelected", txtUsername.Text.Trim());
-                    fsdParams.Add("txtUserPassword", txtPassword.Password.Trim());
+                    fsdParams.Add("txtUserPassword", txtPassword.Password);
                     fsdParams.Add("txtFirstName", txtFirstName.Text.Trim());
                     fsdParams.Add("txtLastName", txtLastName.Text.Trim());
                     fsdParams.Add("txtDescription", txtDescription.Text.Trim());

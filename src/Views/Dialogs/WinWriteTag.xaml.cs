@@ -18,8 +18,9 @@ namespace Zodiac.Views.Dialogs
     {
         /// <summary>
         /// Filled from the server payload in Window_Loaded and written to the tag by
-        /// btnWriteTag_Click. It is cleared after every write attempt and on unload. Because it is
-        /// static, every open instance of this dialog shares it.
+        /// btnWriteTag_Click. It is cleared once written and on unload, so a failed initialisation
+        /// keeps it for the next try. Because it is static, every open instance of this dialog
+        /// shares it.
         /// </summary>
         private static string sTagText = "";
 
@@ -85,6 +86,7 @@ namespace Zodiac.Views.Dialogs
                     if (result == DL_STATUS.UFR_OK)
                     {
                         NFCUtil.write_text(sTagText);
+                        sTagText = null;
                         stkPlaceTagOnWriter.Visibility = Visibility.Hidden;
                         stkTagWriten.Visibility = Visibility.Visible;
 
@@ -105,11 +107,6 @@ namespace Zodiac.Views.Dialogs
             catch (Exception ex)
             {
                 vmConsole.fnConsoleMessageAdd("Exception in Zodiac Pro Client, WinWriteTag, [btnWriteTag_Click()] --> " + ex.Message);
-            }
-            finally
-            {
-                // Runs on success and on exception alike.
-                sTagText = null;
             }
         }
 
@@ -358,7 +355,11 @@ namespace Zodiac.Views.Dialogs
                                 NumOfBlock = 227;
 
                             /*--- Read Auth0 - Read data from block ---*/
-                            uFCoder.BlockRead_PK(writedata, NumOfBlock, KeyType, MFAKey);
+                            if (uFCoder.BlockRead_PK(writedata, NumOfBlock, KeyType, MFAKey) != 0)
+                            {
+                                uFCoder.ReaderUISignal(2, 2);
+                                return;
+                            }
 
                             // Only byte 3 is changed; the other bytes go back as they were read.
                             byte byte_Auth0_Valu = Convert.ToByte(Int32.Parse("0"));
@@ -405,7 +406,7 @@ namespace Zodiac.Views.Dialogs
 
                             vmConsole.fnConsoleMessageAdd("Password set successfully");
 
-                            // Reached only after all four writes and the ACCESS read succeeded.
+                            // Reached only after all four writes and both reads succeeded.
                             uFCoder.ReaderUISignal(1, 1);
                         }
                         else if (DlCardType == DLOGIC_CARD_TYPE.DL_NTAG_203)

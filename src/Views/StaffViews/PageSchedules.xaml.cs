@@ -26,6 +26,10 @@ public partial class PageSchedules
     private GridViewColumnHeader _lastHeaderClickedAssignment;
     private ListSortDirection _lastDirection;
     private ListSortDirection _lastDirectionAssignment;
+    /// <summary>
+    /// Counts the schedule selections, so only the reply to the latest one fills the detail list.
+    /// </summary>
+    private int iScheduleDetailsRequest;
     public PageSchedules()
     {
         InitializeComponent();
@@ -87,10 +91,9 @@ public partial class PageSchedules
         {
             MainWindow.fnShowDialog(new WinScheduleEdit());
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-
-
+            vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, PageSchedules, [conmenScheduleEdit_Click()] --> " + ex.Message);
         }
     }
 
@@ -100,6 +103,7 @@ public partial class PageSchedules
         var doc = new XDocument();
 
         string strReturn = string.Empty;
+        int iRequest = ++iScheduleDetailsRequest;
 
         try
         {
@@ -107,9 +111,9 @@ public partial class PageSchedules
             {
            
                 // When the selection is cleared, SelectedSchedule becomes null and the detail list
-                // is left as it was.
+                // is left as it was. A later selection made meanwhile owns the list instead.
                 vmSchedules.SelectedSchedule = (Schedule)lisSchedules.SelectedItem;
-                if(vmSchedules.SelectedSchedule != null)
+                if(vmSchedules.SelectedSchedule != null && iRequest == iScheduleDetailsRequest)
                 {
                     
                     // Cleared before the request, so a failed request leaves the list empty rather
@@ -125,6 +129,10 @@ public partial class PageSchedules
 
                     var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountScheduleDetailsGet", form);
                     var jsonResult = await response.Content.ReadAsStringAsync();
+
+                    // A reply to an earlier selection is dropped, so two schedules never mix.
+                    if (iRequest != iScheduleDetailsRequest)
+                        return;
 
                     // The body is parsed as XML. A non-XML body throws, and a missing Response or
                     // Return element gives a NullReferenceException; both end in the catch below.

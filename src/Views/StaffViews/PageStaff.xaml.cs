@@ -27,6 +27,11 @@ namespace Zodiac.Views.StaffViews
         GridViewColumnHeader _lastHeaderClicked = null;
         ListSortDirection _lastDirection = ListSortDirection.Ascending;
 
+        /// <summary>
+        /// Counts the staff selections, so only the reply to the latest one fills the rota list.
+        /// </summary>
+        int iStaffRotaRequest = 0;
+
         #region Initialisation.
         public PageStaff()
         {
@@ -70,17 +75,21 @@ namespace Zodiac.Views.StaffViews
             // Create form and document.
             MultipartFormDataContent oForm = new MultipartFormDataContent();
             XDocument oDocXML = new XDocument();
+            int iRequest = ++iStaffRotaRequest;
 
             try
             {
+                // Get selected staff, before the connection check, so Edit and Extend act on the
+                // staff shown as selected even when offline.
+                vmStaffs.SelectedStaff = (Staff)lisStaff.SelectedItem;
+
                 // Check for internet connection.
                 if (await ZodiacClient.fnCheckConnection())
                 {
-                    // Get selected staff.
-                    vmStaffs.SelectedStaff = (Staff)lisStaff.SelectedItem;
                     // SelectedItem is null when the selection is cleared. Then no request is sent,
-                    // but the status still becomes "Ready.".
-                    if (vmStaffs.SelectedStaff != null)
+                    // but the status still becomes "Ready.". Nor is one sent when a later
+                    // selection was made meanwhile; that one fills the list.
+                    if (vmStaffs.SelectedStaff != null && iRequest == iStaffRotaRequest)
                     {
                         // Clear staff rota.
                         await vmStaffs.fnStaffRotaClear();
@@ -96,6 +105,11 @@ namespace Zodiac.Views.StaffViews
                         // Call API to colelct staff.
                         HttpResponseMessage oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountStaffRotaAssignmentGet", oForm);
                         string xmlResponse = await oResponse.Content.ReadAsStringAsync();
+
+                        // A reply to an earlier selection is dropped, so two staff never mix.
+                        if (iRequest != iStaffRotaRequest)
+                            return;
+
                         oDocXML = XDocument.Parse(xmlResponse);
 
                         // Test response of API request.
@@ -148,8 +162,9 @@ namespace Zodiac.Views.StaffViews
                 }
                 ZodiacClient.fnStatusMessageWrite("No Internet Connection.  Could not contact Zodiac Pro Server.  The system may be down due to maintenance.  Please wait a while before trying again.");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, PageStaff, [lisStaff_SelectionChanged()] --> " + ex.Message);
             }
             finally
             {
