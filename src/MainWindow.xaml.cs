@@ -137,16 +137,18 @@ namespace Zodiac
         }
 
         /// <summary>
-        /// ShowDialog blocks until the board closes, so Stop runs only after that.
+        /// Stops the timer before showing the board. ShowDialog blocks until the board closes and
+        /// its loop keeps pumping ticks, so a running timer would open another board every five
+        /// seconds.
         /// </summary>
         private void oTimerBulletingBoard_Tick(object sender, EventArgs e)
         {
             try
             {
+                oTimerBulletingBoard.Stop();
+
                 WinBulletingBoard oWinBulletingBoard = new WinBulletingBoard() { Owner = this };
                 oWinBulletingBoard.ShowDialog();
-
-                oTimerBulletingBoard.Stop();
             }
             catch (Exception ex)
             {
@@ -483,7 +485,7 @@ namespace Zodiac
                 // The frame goes back to the root, shows PageHome, waits for live activities to
                 // update and then one more second, and only after that shows the login page and
                 // sets the logged-off state.
-                fnGoToRoot();
+                await fnGoToRoot();
                 fnNavigate(new PageHome());
                 await PageHome.fnShowHideLiveActivities();
                 await Task.Delay(1000);
@@ -501,12 +503,12 @@ namespace Zodiac
             }
         }
 
-        private void menSetPasswordWithPinCode_Click(object sender, RoutedEventArgs e)
+        private async void menSetPasswordWithPinCode_Click(object sender, RoutedEventArgs e)
         {
             // The frame goes back to the root before the new page is shown.
             try
             {
-                fnGoToRoot();
+                await fnGoToRoot();
                 fnNavigate(new PageSetPasswordWithPin());
             }
             catch (Exception ex)
@@ -515,11 +517,11 @@ namespace Zodiac
             }
         }
 
-        private void menCreateAccount_Click(object sender, RoutedEventArgs e)
+        private async void menCreateAccount_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                fnGoToRoot();
+                await fnGoToRoot();
                 fnNavigate(new PageCreateAccount());
             }
             catch (Exception ex)
@@ -528,11 +530,11 @@ namespace Zodiac
             }
         }
 
-        private void menChangeEmailAddress_Click(object sender, RoutedEventArgs e)
+        private async void menChangeEmailAddress_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                fnGoToRoot();
+                await fnGoToRoot();
                 fnNavigate(new PageChangeEmailAddressRequest());
             }
             catch (Exception ex)
@@ -543,7 +545,7 @@ namespace Zodiac
 
         /// <summary>
         /// Makes the first MainWindow the owner and blocks until the dialog closes. Any exception
-        /// is swallowed, and if no MainWindow is open, the dialog is never shown.
+        /// is logged, and if no MainWindow is open, the dialog is never shown.
         /// </summary>
         public static void fnShowDialog(Window wWindowDialog)
         {
@@ -559,8 +561,9 @@ namespace Zodiac
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, MainWindow, [fnShowDialog()] --> " + ex.Message);
             }
         }
 
@@ -730,11 +733,11 @@ namespace Zodiac
             fraCurrentPage.Navigate(new PageChangePassword());
         }
 
-        private void MenuItem_ChangeEmailAddress_Click(object sender, RoutedEventArgs e)
+        private async void MenuItem_ChangeEmailAddress_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                fnGoToRoot();
+                await fnGoToRoot();
                 fnNavigate(new PageChangeEmailAddressRequest());
             }
             catch (Exception ex)
@@ -761,15 +764,15 @@ namespace Zodiac
         /// <summary>
         /// The products page is opened from the root rather than pushed on top of the current page.
         /// </summary>
-        private void ribbtnClientProducts_Click(object sender, RoutedEventArgs e)
+        private async void ribbtnClientProducts_Click(object sender, RoutedEventArgs e)
         {
-            fnGoToRoot();
+            await fnGoToRoot();
             fnNavigate(new PageProducts());
         }
 
-        private void ribbtnProductBasket_Click(object sender, RoutedEventArgs e)
+        private async void ribbtnProductBasket_Click(object sender, RoutedEventArgs e)
         {
-            fnGoToRoot();
+            await fnGoToRoot();
             fnNavigate(new PageProductOrder());
         }
 

@@ -517,23 +517,21 @@ namespace Zodiac.Code
                 sResponse = null;
             }
         }
-        private static Task ZodiacHub_Closed1(Exception arg)
+        private static async Task ZodiacHub_Closed1(Exception arg)
         {
             try
             {
                 bSignalRStarted = false;
                 ZodiacHub.Closed -= ZodiacHub_Closed1;
                 ZodiacHub = null;
-                Task.Delay(500);
+                await Task.Delay(500);
                 PageHome.fnSignalRStatus(null);
                 MainWindow.oPageHomeViewModel.StartSignalR = Visibility.Visible;
                 MainWindow.oPageHomeViewModel.StopSignalR = Visibility.Collapsed;
-                return Task.CompletedTask;
             }
             catch (Exception ex)
             {
                 vmConsole.fnConsoleMessageAdd("Exception in Zodiac, ZodiacClient, [ZodiacHub_Closed1()] --> " + ex.Message);
-                return Task.CompletedTask;
             }
         }
         internal static async Task fnCloseHub()
@@ -558,7 +556,7 @@ namespace Zodiac.Code
             MultipartFormDataContent form = new MultipartFormDataContent();
             try
             {
-                HttpResponseMessage vResponse = await oHttpClient.PostAsync(BaseDomainURL + "/Helpers/InternetConnected", form);
+                using HttpResponseMessage vResponse = await oHttpClient.PostAsync(BaseDomainURL + "/Helpers/InternetConnected", form);
                 if (vResponse.StatusCode == HttpStatusCode.OK)
                 {
                     return true;
@@ -575,7 +573,7 @@ namespace Zodiac.Code
             }
             finally
             {
-                form = null;
+                form.Dispose();
             }
         }
         internal static void fnStatusMessageWrite(string sMessage)

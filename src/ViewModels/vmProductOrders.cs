@@ -99,7 +99,7 @@ namespace Zodiac.ViewModels
                         form.Add(new StringContent(vmClientLogin.EmailAddress), "txtEmailAddress");
                         form.Add(new StringContent(vmClientLogin.Password), "txtPassword");
 
-                        var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/ProductBasketGet", form);
+                        using var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/ProductBasketGet", form);
                         sResponse = await response.Content.ReadAsStringAsync();
 
                     }
@@ -140,7 +140,7 @@ namespace Zodiac.ViewModels
                                     newitem.ProductID = item.Element("colProductID").Value;
                                     newitem.Price = ZodiacClient.sCurrency + item.Element("colPrice").Value;
                                     newitem.Quantity = item.Element("colQuantity").Value;
-                                    newitem.Total = item.Element("colTotal").Value;
+                                    newitem.Total = ZodiacClient.sCurrency + item.Element("colTotal").Value;
                                     newitem.VATRate = ZodiacClient.sCurrency + item.Element("colVATRate").Value;
                                     // The rate appears twice: with the currency prefix in VATRate,
                                     // and as a percentage here. For example, colVATValue 2.00 and
@@ -217,7 +217,7 @@ namespace Zodiac.ViewModels
             {
 
                 // Clean up.
-                form = null;
+                form.Dispose();
                 xdoc = null;
                 sResponse = null;
 
@@ -273,7 +273,7 @@ namespace Zodiac.ViewModels
                             form.Add(new StringContent(SelectedProductOrderDetail.ProductID), "txtProductID");
                             form.Add(new StringContent(SelectedProductOrderDetail.Quantity), "txtQuantity");
 
-                            var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/ProductBasketUpdate", form);
+                            using var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/ProductBasketUpdate", form);
                             sResponse = await response.Content.ReadAsStringAsync();
 
                         }
@@ -324,7 +324,7 @@ namespace Zodiac.ViewModels
             {
 
                 // Clean up.
-                form = null;
+                form.Dispose();
                 xdoc = null;
                 sResponse = null;
 

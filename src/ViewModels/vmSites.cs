@@ -55,9 +55,8 @@ namespace Zodiac.ViewModels
                
                 if (await ZodiacClient.fnCheckConnection())
                 {
-                    // The guard depends on the finally block below. The flag is set on every exit
-                    // from the try, including the offline return and any exception, so a failed
-                    // first load is not retried by later calls.
+                    // The flag is set only once a "success" reply has been read in full, so a
+                    // failed first load is retried by the next call.
                     if (!bSiteLoadedBefore)
                     {
 
@@ -110,7 +109,7 @@ namespace Zodiac.ViewModels
                                     {
                                         Site oSite = new Site();
                                         // If int.Parse throws on one row, the rows added before it
-                                        // stay in the list, and the flag still ends up true.
+                                        // stay in the list until the next call clears them.
                                         oSite.AutoNumberSite = int.Parse(xe.Element("colAutoNumberSite").Value);
                                         oSite.ClientID = xe.Element("colClientID").Value;
                                         oSite.SiteName = xe.Element("colSiteName").Value;
@@ -124,6 +123,7 @@ namespace Zodiac.ViewModels
                                 }
 
                                 xmlDocElements = null;
+                                bSiteLoadedBefore = true;
 
                                 break;
                             case "Exception":
@@ -158,7 +158,6 @@ namespace Zodiac.ViewModels
                 form = null;
                 oXMLResponse = null;
                 responseString = null;
-                bSiteLoadedBefore = true; 
 
             }
         }

@@ -166,7 +166,7 @@ namespace Zodiac.ViewModels
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtEmailAddress" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/StaffAddNew", form );
+                        using var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/StaffAddNew", form );
 
                         sResult = await value.Content.ReadAsStringAsync();
                     }
@@ -175,7 +175,7 @@ namespace Zodiac.ViewModels
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtUsername" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountStaffAddNew", form );
+                        using var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountStaffAddNew", form );
 
                         sResult = await value.Content.ReadAsStringAsync();
                     }
@@ -254,7 +254,7 @@ namespace Zodiac.ViewModels
 
             finally
             {
-                form = null;
+                form.Dispose();
                 doc = null;
                 sResult = null;
             }
@@ -355,7 +355,9 @@ namespace Zodiac.ViewModels
                             return doc.Element( "Response" ).Element( "Return" ).Value;
                     }
 
-                    if ( nvcParam["txtRole"] == "Manager" || nvcParam["txtRole"] == "Manager" )
+                    // Reloaded when the staff is or was a manager, so a role changed away from manager
+                    // leaves the manager list too.
+                    if ( nvcParam["txtRole"] == "Manager" || lisManagers.Exists( m => m.Username == nvcParam["txtUsernameSelected"] ) )
                     {
                         fnManagersGet();
                     }
