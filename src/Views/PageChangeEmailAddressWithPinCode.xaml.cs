@@ -156,13 +156,13 @@ namespace Zodiac.Views
                         form.Add(new StringContent(txtResetCode.Text), "txtResetCode");
 
                         // Send data to the server.  This now returns an XML string containing Zodiac's response
-                        HttpResponseMessage vResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + sPage, form);
+                        using HttpResponseMessage vResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + sPage, form);
                         s = await vResponse.Content.ReadAsStringAsync();
                         // XDocument.Parse throws on a reply that is not XML. A missing Response,
                         // Return or Message element makes Element return null, and .Value then
-                        // throws. Both cases end in the catch below with no dialog.
+                        // throws. Both cases end in the catch below with no dialog. The using
+                        // releases the response on every path.
                         xDocChangeEmail = XDocument.Parse(s);
-                        vResponse.Dispose();
 
                         // Evaluate the response message from the server
                         switch (xDocChangeEmail.Element("Response").Element("Return").Value)
@@ -178,7 +178,7 @@ namespace Zodiac.Views
                                 nvcParam.Add("txtPassword", txtPassword.Password);
                                 // Navigation runs before the message box, so the confirmation
                                 // appears over the login page.
-                                MainWindow.fnGoToRoot();
+                                await MainWindow.fnGoToRoot();
                                 await MainWindow.fnNavigate(new PageLogin(nvcParam));
 
                                 // Display a confirmation message

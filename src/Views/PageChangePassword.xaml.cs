@@ -94,11 +94,10 @@ namespace Zodiac.Views
 						form.Add(new StringContent(txtPasswordNew1.Password), "txtPasswordNew1");
 						form.Add(new StringContent(txtPasswordNew2.Password), "txtPasswordNew2");
 
-						HttpResponseMessage vResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/ChangePassword", form);
+						using HttpResponseMessage vResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/ChangePassword", form);
 						// A body that is not XML, or lacks Response/Return, throws and ends the
-						// handler through the catch below.
+						// handler through the catch below, which logs it.
 						oResponse = XDocument.Parse(await vResponse.Content.ReadAsStringAsync());
-						vResponse.Dispose();
 
 						// "Exception" replies go only to the console, with no dialog; any other
 						// value besides "success" is shown as an error.
@@ -147,9 +146,9 @@ namespace Zodiac.Views
 					ZodiacClient.fnStatusMessageWrite("No Internet Connection.  Could not contact Zodiac Pro Server.  The system may be down due to maintenance.  Please wait a while before trying again.");
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				return;
+				vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, PageChangePassword, [btnSavePassword_Click()] --> " + ex.Message);
 			}
 			finally
 			{

@@ -517,6 +517,17 @@ namespace Zodiac.Views
                             {
                                 this.txtStateRegion.BorderBrush = System.Windows.Media.Brushes.Gray;
                             }
+
+                            //Check at least 1 character for company's country
+                            if (String.IsNullOrEmpty(this.txtCountry.Text) == true || String.IsNullOrWhiteSpace(this.txtCountry.Text) == true)
+                            {
+                                this.txtCountry.BorderBrush = System.Windows.Media.Brushes.Red;
+                                 sChecksPassed += "Please enter your company's country.\r\n";
+                            }
+                            else
+                            {
+                                this.txtCountry.BorderBrush = System.Windows.Media.Brushes.Gray;
+                            }
                             
                             //Check at least 1 character for company's post code or zip code
                             if (String.IsNullOrEmpty(this.txtPostCode.Text) == true || String.IsNullOrWhiteSpace(this.txtPostCode.Text) == true)
@@ -540,6 +551,13 @@ namespace Zodiac.Views
                                  sChecksPassed += "Please select your country.\r\n";
                             }
 
+                            //Check an authentication type has been selected; the "No Authentication
+                            //Type" placeholder is a plain string with no Key, so it counts as none
+                            if (this.comAuthenticationType.SelectedValue == null)
+                            {
+                                 sChecksPassed += "Please select an authentication type.\r\n";
+                            }
+
                             if (sChecksPassed == String.Empty)
                             {
                                 //everything is fine ... lets try making nnect to the server
@@ -558,11 +576,9 @@ namespace Zodiac.Views
                                 form.Add(new StringContent(this.txtEmailAddress.Text), "txtEmailAddressRetype");
                                 form.Add(new StringContent(this.txtPassword.Password), "txtPassword");
                                 form.Add(new StringContent(this.txtPasswordRetype.Password), "txtPasswordRetype");
-                                // No check above makes sure an authentication type is chosen. With
-                                // nothing selected, SelectedValue is null and ToString throws. The
-                                // catch below then logs it to the console, so the form is never
-                                // posted. The value sent is the item's Key, the
-                                // AuthenticationTypeValue, because SelectedValuePath is "Key".
+                                // The checks above make sure an authentication type is chosen. The
+                                // value sent is the item's Key, the AuthenticationTypeValue, because
+                                // SelectedValuePath is "Key".
                                 form.Add(new StringContent(this.comAuthenticationType.SelectedValue.ToString()), "txtAuthenticationType");
                                 form.Add(new StringContent(this.txtTitle.Text), "txtTitle");
                                 form.Add(new StringContent(this.txtFirstName.Text), "txtFirstName");
@@ -583,7 +599,7 @@ namespace Zodiac.Views
                                 // The HTTP status code is never read. Whatever body comes back is
                                 // parsed as XML, so an error page shows up only as a parse
                                 // exception logged to the console.
-                                HttpResponseMessage hrmResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/CreateAccount", form);
+                                using HttpResponseMessage hrmResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/CreateAccount", form);
                                 string sResponseBody = await hrmResponse.Content.ReadAsStringAsync();
 
                                 xDocCreateAccount = XDocument.Parse(sResponseBody);
@@ -663,7 +679,7 @@ namespace Zodiac.Views
             finally
             {
                 sChecksPassed = null;
-                form = null;
+                form.Dispose();
                 xDocCreateAccount = null;
             }
 

@@ -12,6 +12,7 @@ namespace Zodiac.Views
     using Zodiac.ViewModels;
     using Zodiac.Views.Dialogs;
     using System.Collections.Specialized;
+    using System.Security;
 
     public partial class PageLogin : Page
     {
@@ -107,7 +108,8 @@ namespace Zodiac.Views
                             // A reply that is not XML, or that lacks Response/Return, throws here.
                             // The outer catch then logs it, and the status line is not reset to
                             // "Ready.".
-                            xResult = XDocument.Parse(await (await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/Login", formData)).Content.ReadAsStringAsync());
+                            using HttpResponseMessage oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/Login", formData);
+                            xResult = XDocument.Parse(await oResponse.Content.ReadAsStringAsync());
 
                             // Only "success" stores credentials. "Exception" goes to the console
                             // only, and any other Return value is shown to the user with Return as
@@ -116,8 +118,9 @@ namespace Zodiac.Views
                             {
                                 case "success":
                                     // The email is trimmed but the password is kept exactly as
-                                    // typed, both here and in the request.
-                                    sMessage = @"<Login><EmailAddress>" + this.txtEmailAddress.Text.Trim() + @"</EmailAddress><Password>" + sPassword + @"</Password></Login>";
+                                    // typed, both here and in the request. Escaping keeps
+                                    // characters such as < or & from breaking the Login XML.
+                                    sMessage = @"<Login><EmailAddress>" + SecurityElement.Escape(this.txtEmailAddress.Text.Trim()) + @"</EmailAddress><Password>" + SecurityElement.Escape(sPassword) + @"</Password></Login>";
 
                                     // The credentials file must already exist with a root element.
                                     // Only its PayLoad element is replaced, so other elements are
@@ -146,7 +149,8 @@ namespace Zodiac.Views
                             formData.Add(new System.Net.Http.StringContent(this.txtEmailAddress.Text.Trim()), "txtUsername");
                             formData.Add(new System.Net.Http.StringContent(sPassword), "txtPassword");
 
-                            xResult = XDocument.Parse(await (await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffLogin", formData)).Content.ReadAsStringAsync());
+                            using HttpResponseMessage oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffLogin", formData);
+                            xResult = XDocument.Parse(await oResponse.Content.ReadAsStringAsync());
 
                             switch (xResult.Element("Response").Element("Return").Value)
                             {
@@ -168,7 +172,7 @@ namespace Zodiac.Views
                                     {
                                         // The staff username is stored in the EmailAddress
                                         // element, the same element clients use.
-                                        sMessage = @"<Login><EmailAddress>" + this.txtEmailAddress.Text.Trim() + @"</EmailAddress><Password>" + sPassword + @"</Password></Login>";
+                                        sMessage = @"<Login><EmailAddress>" + SecurityElement.Escape(this.txtEmailAddress.Text.Trim()) + @"</EmailAddress><Password>" + SecurityElement.Escape(sPassword) + @"</Password></Login>";
 
                                         xmlTsv = XDocument.Load(MainWindow.CredentialData);
                                         sMessage = ZodiacClient.fnEncrypt(sMessage);
@@ -212,7 +216,7 @@ namespace Zodiac.Views
             }
             finally
             {
-                formData = null;
+                formData.Dispose();
                 xResult = null;
                 sCheckPassed = null;
                 sMessage = null;

@@ -97,7 +97,7 @@ namespace Zodiac.Views
 
                                 // Return to the root first, then open a login page prefilled with
                                 // the email and new password.
-                                MainWindow.fnGoToRoot();
+                                await MainWindow.fnGoToRoot();
                                 await MainWindow.fnNavigate(new PageLogin(nvcParam));
 
                                 // This result dialog comes after the navigation, so it appears

@@ -43,6 +43,14 @@ namespace Zodiac.Views
             {
                 if (await ZodiacClient.fnCheckConnection() == true)
                 {
+                    // Nothing is posted until an authentication type is chosen, and the user is
+                    // told so.
+                    if (comAuthenticationType.SelectedValue == null)
+                    {
+                        MessageBox.Show("Please select an Authentication Type from the drop down list.", "Entry Error");
+                        return;
+                    }
+
                     // The account is sent as the stored email and password, since the page has no
                     // editable field for either.
                     form.Add(new StringContent(vmClientLogin.EmailAddress), "txtEmailAddress");
@@ -63,9 +71,7 @@ namespace Zodiac.Views
                     form.Add(new StringContent(txtPhoneLandline.Text.Trim()), "txtPhoneLandline");
                     form.Add(new StringContent(txtPhoneMobile.Text.Trim()), "txtPhoneMobile");
 
-                    // Posts the selected item's Key, which is the AuthenticationTypeValue. With
-                    // nothing selected, SelectedValue is null, so this throws, the catch logs it
-                    // and nothing is posted.
+                    // Posts the selected item's Key, which is the AuthenticationTypeValue.
                     form.Add(new StringContent(comAuthenticationType.SelectedValue.ToString()), "txtAuthenticationType");
 
                     HttpResponseMessage httpResult = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/MyDetailsUpdate", form);
@@ -189,8 +195,8 @@ namespace Zodiac.Views
                                         comAuthenticationType.Items.Add(kp);
 
                                         // Selects the entry matching the account's stored type. If
-                                        // none matches, the box stays unselected and a save
-                                        // throws, as noted in btnSave_Click.
+                                        // none matches, the box stays unselected and a save asks
+                                        // for one, as btnSave_Click shows.
                                         if (vmAuthenticationType.lisAuthenticationTypes[i].AuthenticationTypeValue == xMyDeatil.Element("colAuthenticationType").Value)
                                         {
                                             comAuthenticationType.SelectedItem = kp;
