@@ -66,7 +66,7 @@ namespace Zodiac.Views
                 }//end of if-else STATEMENT
 
             }
-            catch(Exception) { }
+            catch(Exception ex) { vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, PageBlock [btnAddBlock_Click()] --> " + ex.Message); }   // Log any exception to the console view model
 
         }//end of the controller method btnAddBlock_Click()
 
@@ -158,7 +158,7 @@ namespace Zodiac.Views
                 }//end of if-else STATEMENT
 
             }
-            catch (Exception) { }
+            catch (Exception ex) { vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, PageBlock [conmenBlockEdit_Click()] --> " + ex.Message); }   // Log any exception to the console view model
 
         }//end of the controller method conmenBlockEdit_Click()
 
@@ -224,6 +224,10 @@ namespace Zodiac.Views
                 if (MessageBox.Show("Are you sure you want to delete this Block permanently?  \r\n\r\nAll other Points and Field Activities relating to this Block will be deleted as well.  \r\n\r\nDelete Block?", "Confirm Delete", MessageBoxButton.YesNo) == MessageBoxResult.Yes)   // Ask for confirmation
                 {
 
+                    // Kept, so the block removed below is the one deleted even if another block
+                    // is selected while the request is out.
+                    Block oBlock = vmBlocks.SelectedBlock;
+
                     // The login details go with every request as form fields. A null value makes
                     // StringContent throw before anything is sent.
                     formContent.Add(new StringContent(vmClientLogin.ClientID), "txtClientID");   // Add the Client ID to the form content
@@ -233,11 +237,11 @@ namespace Zodiac.Views
                     // The server receives both the site and the block numbers, so both selections
                     // are checked above.
                     formContent.Add(new StringContent(vmBlocks.SelectedSite.AutoNumberSite.ToString()), "txtAutoNumberSite");   // Add the autonumber of the selected site to the form content
-                    formContent.Add(new StringContent(vmBlocks.SelectedBlock.AutoNumberBlock.ToString()), "txtAutoNumberBlock");   // Add the autonumber of the selected block to the form content
+                    formContent.Add(new StringContent(oBlock.AutoNumberBlock.ToString()), "txtAutoNumberBlock");   // Add the autonumber of the selected block to the form content
 
                     //Perform POST
 
-                    HttpResponseMessage responseMessage = await Code.ZodiacClient.oHttpClient.PostAsync(Code.ZodiacClient.BaseDomainURL + "/Clients/BlockDelete", formContent);   // Send a POST request to delete the block
+                    using HttpResponseMessage responseMessage = await Code.ZodiacClient.oHttpClient.PostAsync(Code.ZodiacClient.BaseDomainURL + "/Clients/BlockDelete", formContent);   // Send a POST request to delete the block
 
                     // The body is parsed whatever the HTTP status code. A body that is not XML
                     // throws, and the catch below logs it.
@@ -254,16 +258,14 @@ namespace Zodiac.Views
                             // the loop has already passed.
                             for (int iBlockIdx = vmPoints.obcPoints.Count - 1; iBlockIdx >= 0; iBlockIdx--)
                             {
-                                // This reads SelectedBlock on every pass, so the points must be
-                                // removed before the block is removed from obcBlocks or the
-                                // selection is cleared.
-                                if (vmPoints.obcPoints[iBlockIdx].AutoNumberBlock == vmBlocks.SelectedBlock.AutoNumberBlock) { vmPoints.obcPoints.RemoveAt(iBlockIdx); }
+                                // Compares with the block kept before the request, the one deleted.
+                                if (vmPoints.obcPoints[iBlockIdx].AutoNumberBlock == oBlock.AutoNumberBlock) { vmPoints.obcPoints.RemoveAt(iBlockIdx); }
                             }
 
                             // Removing the selected item from the bound collection can change the
                             // ListBox selection and run lsbBlocks_SelectionChanged, which
-                            // overwrites SelectedBlock. That is why the points are removed first.
-                            vmBlocks.obcBlocks.Remove(vmBlocks.SelectedBlock);
+                            // overwrites SelectedBlock.
+                            vmBlocks.obcBlocks.Remove(oBlock);
                             vmBlocks.SelectedBlock = null;
                              break;
 
@@ -286,7 +288,7 @@ namespace Zodiac.Views
             finally
             {
 
-                formContent = null;   // Clear the form content
+                formContent.Dispose();   // Release the form content
                 xDoc = null;   // Clear the XML document
 
             }//end of try-catch-finally BLOCK

@@ -63,7 +63,7 @@ namespace Zodiac.Views
             }
             catch (Exception ex)
             {
-
+                vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, PagePoints [btnAddPoint_Click()] --> " + ex.Message);
             }
         }
 
@@ -183,7 +183,7 @@ namespace Zodiac.Views
             }
             catch(Exception ex)
             {
-
+                vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, PagePoints [conmenCreateTag_Click()] --> " + ex.Message);
             }
         }
 
@@ -239,18 +239,21 @@ namespace Zodiac.Views
                 // list untouched.
                 if (MessageBox.Show("Are you sure you want to delete this Point permanently?  \r\n\r\nAll Field Activities relating to this Point will be deleted as well.  \r\n\r\nDelete Point?", "Confirm Delete", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-
+                    // Kept, so the point removed below is the one deleted even if another point is
+                    // selected while the request is out.
+                    Zodiac.Models.Point oPoint = vmPoints.SelectedPoint;
 
                     oMultipartFormDataContent.Add(new StringContent(vmClientLogin.ClientID), "txtClientID");
                     oMultipartFormDataContent.Add(new StringContent(vmClientLogin.EmailAddress), "txtEmailAddress");
                     oMultipartFormDataContent.Add(new StringContent(vmClientLogin.Password), "txtPassword");
                     oMultipartFormDataContent.Add(new StringContent(vmPoints.SelectedSite.AutoNumberSite.ToString()), "txtAutoNumberSite");
                     oMultipartFormDataContent.Add(new StringContent(vmPoints.SelectedBlock.AutoNumberBlock.ToString()), "txtAutoNumberBlock");
-                    oMultipartFormDataContent.Add(new StringContent(vmPoints.SelectedPoint.AutoNumberPoint.ToString()), "txtAutoNumberPoint");
+                    oMultipartFormDataContent.Add(new StringContent(oPoint.AutoNumberPoint.ToString()), "txtAutoNumberPoint");
 
                     // The reply must be XML with a Response root holding Return and Message. A
                     // parse failure or a missing element throws and is logged by the catch below.
-                    oXDocument = XDocument.Parse((await (await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/PointDelete", oMultipartFormDataContent)).Content.ReadAsStringAsync()));
+                    using HttpResponseMessage oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/PointDelete", oMultipartFormDataContent);
+                    oXDocument = XDocument.Parse(await oResponse.Content.ReadAsStringAsync());
 
                     // "success" removes the point locally, "Exception" goes only to the console,
                     // and any other Return value is shown to the user with Return as the title.
@@ -259,9 +262,9 @@ namespace Zodiac.Views
                         case "success":
 
 
-                            // SelectedPoint is read as the argument before the list changes, so
-                            // the instance removed is the one that was deleted.
-                            vmPoints.obcPoints.Remove(vmPoints.SelectedPoint);
+                            // The point kept before the request is removed, the one that was
+                            // deleted.
+                            vmPoints.obcPoints.Remove(oPoint);
 
                             vmPoints.SelectedPoint = null;
 
@@ -290,7 +293,7 @@ namespace Zodiac.Views
             }
             finally
             {
-                oMultipartFormDataContent = null;
+                oMultipartFormDataContent.Dispose();
 
                 oXDocument = null;
             }

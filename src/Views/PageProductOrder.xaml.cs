@@ -122,7 +122,7 @@ namespace Zodiac.Views
         private async void btnCheckOut_Click(object sender, RoutedEventArgs e)
         {
             // Resets to the root first, then opens checkout on top of it.
-            MainWindow.fnGoToRoot();
+            await MainWindow.fnGoToRoot();
 
             await MainWindow.fnNavigate(new PageProductOrderCheckOut());
         }

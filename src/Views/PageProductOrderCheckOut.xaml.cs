@@ -19,12 +19,17 @@ namespace Zodiac.Views
         /// </summary>
         static NameValueCollection _nvcParam = new NameValueCollection();
 
+        /// <summary>
+        /// The custom-environment start of the web view, awaited before Source is set.
+        /// </summary>
+        private Task tskInitializeWebView;
+
         public PageProductOrderCheckOut()
         {
             InitializeComponent();
 
             this.DataContext = MainWindow.oPageProductOrderCheckOutViewModel;
-            InitializeWebView();
+            tskInitializeWebView = InitializeWebView();
         }
 
         public PageProductOrderCheckOut(NameValueCollection nvcParam)
@@ -36,7 +41,7 @@ namespace Zodiac.Views
                 InitializeComponent();
 
                 this.DataContext = MainWindow.oPageProductOrderCheckOutViewModel;
-                InitializeWebView();
+                tskInitializeWebView = InitializeWebView();
 
                 _nvcParam = nvcParam;
 
@@ -65,6 +70,9 @@ namespace Zodiac.Views
             {
                 if (await ZodiacClient.fnCheckConnection())
                 {
+                    // Source set before the custom environment is in place would start the web
+                    // view with the default one.
+                    await tskInitializeWebView;
                     // Each value is escaped, and a missing key becomes an empty value, so all
                     // three query parameters are always sent.
                     webCheckout.Source = new Uri(ZodiacClient.BaseDomainURL +
@@ -90,10 +98,10 @@ namespace Zodiac.Views
         }
 
         /// <summary>
-        /// This is async void, so callers cannot await completion. Failures are only logged. The
-        /// environment uses MainWindow.FolderWebCache as its user data folder.
+        /// The constructors keep its task, and fnOrderNavigate awaits it. Failures are only
+        /// logged. The environment uses MainWindow.FolderWebCache as its user data folder.
         /// </summary>
-        public async void InitializeWebView()
+        public async Task InitializeWebView()
         {
             try
             {
@@ -128,9 +136,9 @@ namespace Zodiac.Views
                 // This also replaces what the parameterised constructor stored.
                 fnOrderNavigate(nvcParam);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return;
+                vmConsole.fnConsoleMessageAdd("Exception in Zodiac Client, PageProductOrderCheckOut, [Page_Loaded()] --> " + ex.Message);
             }
             finally
             {
@@ -156,11 +164,10 @@ namespace Zodiac.Views
                     form.Add(new StringContent(vmClientLogin.Password), "txtPassword");
                     form.Add(new StringContent(_nvcParam["txtOrderID"]), "txtOrderID");
 
-                    var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL +
+                    using var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL +
                     "/Purchase/CheckPaymentProductOrder", form);
 
                     xmlResult = XDocument.Parse(response.Content.ReadAsStringAsync().Result);
-                    response.Dispose();
 
                     // The reply must be shaped Response/Return and Response/Message. A missing
                     // element throws, and the catch below logs it. Return is compared after

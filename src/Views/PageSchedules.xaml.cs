@@ -20,6 +20,12 @@ namespace Zodiac.Views
     /// </summary>
     public partial class PageSchedules : Page
     {
+        /// <summary>
+        /// Counts the schedule selections, so only the reply to the latest one fills the detail
+        /// list.
+        /// </summary>
+        int iScheduleDetailsRequest = 0;
+
         public PageSchedules()
         {
             InitializeComponent();
@@ -91,6 +97,7 @@ namespace Zodiac.Views
         {
             MultipartFormDataContent form = new MultipartFormDataContent();
             XDocument xResponse = new XDocument();
+            int iRequest = ++iScheduleDetailsRequest;
 
             try
             {
@@ -103,7 +110,8 @@ namespace Zodiac.Views
                     // reset.
                     vmSchedules.SelectedSchedule = (Schedule)lisSchedules.SelectedItem;
 
-                    if (vmSchedules.SelectedSchedule != null)
+                    // Skipped when a later selection was made meanwhile; that one fills the list.
+                    if (vmSchedules.SelectedSchedule != null && iRequest == iScheduleDetailsRequest)
                     {
                         // Cleared before the request, so a failed or "Exception" response leaves
                         // the list empty rather than showing another schedule's actions.
@@ -118,7 +126,13 @@ namespace Zodiac.Views
                         // XDocument.Parse throws on any body that is not XML, and that is logged
                         // by the catch below. The reply must hold Response/Return, and
                         // Response/Message when the request did not succeed.
-                        xResponse = XDocument.Parse(await (await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/ScheduleDetailsGet", form)).Content.ReadAsStringAsync());
+                        string sResponse = await (await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/ScheduleDetailsGet", form)).Content.ReadAsStringAsync();
+
+                        // A reply to an earlier selection is dropped, so two schedules never mix.
+                        if (iRequest != iScheduleDetailsRequest)
+                            return;
+
+                        xResponse = XDocument.Parse(sResponse);
 
                         // Only the exact lowercase "success" loads rows. "Exception" and any other
                         // value are written to the console.

@@ -99,6 +99,10 @@ namespace Zodiac.Views
 
                     if (result == MessageBoxResult.Yes)
                     {
+                        // Kept, so the site removed below is the one deleted even if another site
+                        // is selected while the request is out.
+                        Site oSite = vmSites.SelectedSite;
+
                         // Unlike the settings requests, this one also sends the ClientID.
                         form.Add(new StringContent(vmClientLogin.ClientID), "txtClientID");
 
@@ -106,9 +110,9 @@ namespace Zodiac.Views
 
                         form.Add(new StringContent(vmClientLogin.Password), "txtPassword");
 
-                        form.Add(new StringContent(vmSites.SelectedSite.AutoNumberSite.ToString()), "txtAutoNumberSite");
+                        form.Add(new StringContent(oSite.AutoNumberSite.ToString()), "txtAutoNumberSite");
 
-                        HttpResponseMessage httpResult = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/SiteDelete", form);
+                        using HttpResponseMessage httpResult = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/SiteDelete", form);
                         string httpStringResult = await httpResult.Content.ReadAsStringAsync();
 
                         xd = XDocument.Parse(httpStringResult);
@@ -124,7 +128,7 @@ namespace Zodiac.Views
                                 // leaving [B].
                                 for (int i = vmBlocks.obcBlocks.Count - 1; i >= 0; i--)
                                 {
-                                    if (vmBlocks.obcBlocks[i].AutoNumberSite == vmSites.SelectedSite.AutoNumberSite)
+                                    if (vmBlocks.obcBlocks[i].AutoNumberSite == oSite.AutoNumberSite)
                                     {
                                         if (vmPoints.obcPoints.Count > 0)
                                         {
@@ -145,10 +149,10 @@ namespace Zodiac.Views
                                     }
                                 }
 
-                                // Runs after the cleanup because removing the selected item from
-                                // the bound list can clear the selection, and with it
-                                // SelectedSite, through lsbSites_SelectionChanged.
-                                vmSites.obcSites.Remove(vmSites.SelectedSite);
+                                // Removing the selected item from the bound list can clear the
+                                // selection, and with it SelectedSite, through
+                                // lsbSites_SelectionChanged; the kept site is removed all the same.
+                                vmSites.obcSites.Remove(oSite);
 
                                 // Cleared explicitly so that Edit and Delete see no selection
                                 // afterwards.
@@ -172,7 +176,7 @@ namespace Zodiac.Views
             }
             finally
             {
-                form = null;
+                form.Dispose();
                 xd = null;
             }
         }

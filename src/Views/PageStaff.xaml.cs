@@ -28,6 +28,11 @@ namespace Zodiac.Views
         GridViewColumnHeader _lastHeaderClicked = null;
         ListSortDirection _lastDirection = ListSortDirection.Ascending;
 
+        /// <summary>
+        /// Counts the staff selections, so only the reply to the latest one fills the rota list.
+        /// </summary>
+        int iStaffRotaRequest = 0;
+
         public PageStaff()
         {
             InitializeComponent();
@@ -64,16 +69,18 @@ namespace Zodiac.Views
         {
             MultipartFormDataContent oForm = new MultipartFormDataContent();
             XDocument xXmlDoc = new XDocument();
+            int iRequest = ++iStaffRotaRequest;
 
             try
             {
+                // Set before the connection check, so Edit and Extend act on the staff shown as
+                // selected even when offline.
+                vmStaffs.SelectedStaff = (Staff)lisStaff.SelectedItem;
+
                 if (await ZodiacClient.fnCheckConnection() == true)
                 {
-                    // Set only after the connection check passes. When offline, Edit and Extend
-                    // keep acting on the staff stored earlier.
-                    vmStaffs.SelectedStaff = (Staff)lisStaff.SelectedItem;
-
-                    if (vmStaffs.SelectedStaff != null)
+                    // Skipped when a later selection was made meanwhile; that one fills the list.
+                    if (vmStaffs.SelectedStaff != null && iRequest == iStaffRotaRequest)
                     {
                         // Runs only for a non-null selection. It empties the list so rows from the
                         // previously selected staff are not mixed with the ones added below.
@@ -85,7 +92,13 @@ namespace Zodiac.Views
                         // The reply must be XML with a Response root holding Return. Non-XML
                         // throws XmlException, and a missing element throws
                         // NullReferenceException; the catch below logs both.
-                        xXmlDoc = XDocument.Parse(await (await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/StaffRotaAssignmentGet", oForm)).Content.ReadAsStringAsync());
+                        string sResponse = await (await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/StaffRotaAssignmentGet", oForm)).Content.ReadAsStringAsync();
+
+                        // A reply to an earlier selection is dropped, so two staff never mix.
+                        if (iRequest != iStaffRotaRequest)
+                            return;
+
+                        xXmlDoc = XDocument.Parse(sResponse);
                         // Matching is case-sensitive: "success" is lower case while "Error" and
                         // "Exception" are capitalised. Any other value is shown to the user as a
                         // warning box.

@@ -26,6 +26,11 @@ namespace Zodiac.Views
         /// </summary>
         private static NameValueCollection _nvcParam = new NameValueCollection();
 
+        /// <summary>
+        /// The custom-environment start of the web view, awaited before Source is set.
+        /// </summary>
+        private Task tskInitializeWebView;
+
         #endregion
 
         #region Constructors
@@ -41,10 +46,10 @@ namespace Zodiac.Views
             {
                 InitializeComponent();
                 this.DataContext = MainWindow.oPageStaffOrderPayNowViewModel;
-                // Called before fnOrderNavigate so the custom environment is requested before
-                // Source is set. Neither call is awaited, so construction returns before either
-                // finishes.
-                InitializeWebView();
+                // Called before fnOrderNavigate, which awaits it, so the custom environment is
+                // in place before Source is set. Neither call is awaited here, so construction
+                // returns before either finishes.
+                tskInitializeWebView = InitializeWebView();
 
                 param.Add("txtEmailAddress", vmClientLogin.EmailAddress);
                 param.Add("txtOrderID", vmOrderDetails.oOrder.OrderID);
@@ -68,7 +73,7 @@ namespace Zodiac.Views
                 InitializeComponent();
 
                 this.DataContext = MainWindow.oPageStaffOrderPayNowViewModel;
-                InitializeWebView();
+                tskInitializeWebView = InitializeWebView();
 
                 _nvcParam = nvcParam;
                 _ = fnOrderNavigate(_nvcParam);
@@ -99,8 +104,9 @@ namespace Zodiac.Views
             {
                 if (await ZodiacClient.fnCheckConnection())
                 {
-                    // The values are joined into the query as they are, without escaping.
-                    webCheckout.Source = new Uri(ZodiacClient.BaseDomainURL + "/Purchase/StaffOrderPayNow/?txtEmailAddress=" + nvcParam["txtEmailAddress"] + "&txtOrderID=" + nvcParam["txtOrderID"] + "&txtPriceGross=" + nvcParam["txtPriceGross"], UriKind.RelativeOrAbsolute);
+                    await tskInitializeWebView;
+                    // Each value is escaped, and a missing key becomes an empty value.
+                    webCheckout.Source = new Uri(ZodiacClient.BaseDomainURL + "/Purchase/StaffOrderPayNow/?txtEmailAddress=" + Uri.EscapeDataString(nvcParam["txtEmailAddress"] ?? "") + "&txtOrderID=" + Uri.EscapeDataString(nvcParam["txtOrderID"] ?? "") + "&txtPriceGross=" + Uri.EscapeDataString(nvcParam["txtPriceGross"] ?? ""), UriKind.RelativeOrAbsolute);
                 }
                 else
                 {
@@ -135,11 +141,11 @@ namespace Zodiac.Views
                     form.Add(new StringContent(vmClientLogin.EmailAddress), "txtEmailAddress");
                     form.Add(new StringContent(vmClientLogin.Password), "txtPassword");
                     form.Add(new StringContent(_nvcParam["txtOrderID"]), "txtOrderID");
-                    HttpResponseMessage response = await ZodiacClient.oHttpClient.PostAsync((ZodiacClient.BaseDomainURL + "/Purchase/CheckPaymentStaffOrder"), form);
+                    using HttpResponseMessage response = await ZodiacClient.oHttpClient.PostAsync((ZodiacClient.BaseDomainURL + "/Purchase/CheckPaymentStaffOrder"), form);
                     // The reply is expected as <Response><Return/><Message/></Response>. If an
-                    // element is missing, the exception is logged by the catch below.
+                    // element is missing, the exception is logged by the catch below; the using
+                    // releases the response on every path.
                     xmlResults = System.Xml.Linq.XDocument.Parse(response.Content.ReadAsStringAsync().Result);
-                    response.Dispose();
 
                     // Case-sensitive: "success" is lower case but "Error" is capitalised.
                     switch (xmlResults.Element("Response").Element("Return").Value.Trim())
@@ -193,7 +199,7 @@ namespace Zodiac.Views
 
         }
 
-        public async void InitializeWebView()
+        public async Task InitializeWebView()
         {
             try
             {
