@@ -10,11 +10,6 @@ namespace Zodiac.Models
         public string AuthenticationTypeValue { get; set; }
         public string AuthenticationTypeDescription { get; set; }
         #endregion
-
-        #region RegionFields::
-        private string _AuthenticationTypeValue;
-        private string _AuthenticationTypeDescription;
-        #endregion
         
         public AuthenticationType(){}
         /// <summary>

@@ -24,7 +24,6 @@ namespace Zodiac.Models
         private string _ClientID = "";
         private string _EmailAddress = "";
         private string _ShippingAddress = "";
-        private bool _PayNowEnabled = false;
 
         public string OrderID
         {
