@@ -579,7 +579,6 @@ namespace Zodiac
                 {
                     case "LoggedIn":
                         oMainWindow.menLoggedIn.Visibility = Visibility.Visible;
-                        oMainWindow.menLoggedOff.Visibility = Visibility.Hidden;
                         oMainWindow.menLoggedOff.Visibility = Visibility.Collapsed;
 
                         // Check if it is client [true] or staff [false].

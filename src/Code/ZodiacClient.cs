@@ -496,7 +496,7 @@ namespace Zodiac.Code
                     {
                         await PageHome.fnActivityAlert(sParam);
                     });
-                    ZodiacHub.Closed += ZodiacHub_Closed1;
+                    ZodiacHub.Closed += ZodiacHub_Closed;
                     await ZodiacHub.StartAsync();
                     bSignalRStarted = true;
                     await Task.Delay(500);
@@ -517,12 +517,12 @@ namespace Zodiac.Code
                 sResponse = null;
             }
         }
-        private static async Task ZodiacHub_Closed1(Exception arg)
+        private static async Task ZodiacHub_Closed(Exception arg)
         {
             try
             {
                 bSignalRStarted = false;
-                ZodiacHub.Closed -= ZodiacHub_Closed1;
+                ZodiacHub.Closed -= ZodiacHub_Closed;
                 ZodiacHub = null;
                 await Task.Delay(500);
                 PageHome.fnSignalRStatus(null);
@@ -531,7 +531,7 @@ namespace Zodiac.Code
             }
             catch (Exception ex)
             {
-                vmConsole.fnConsoleMessageAdd("Exception in Zodiac, ZodiacClient, [ZodiacHub_Closed1()] --> " + ex.Message);
+                vmConsole.fnConsoleMessageAdd("Exception in Zodiac, ZodiacClient, [ZodiacHub_Closed()] --> " + ex.Message);
             }
         }
         internal static async Task fnCloseHub()
