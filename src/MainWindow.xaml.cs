@@ -717,7 +717,7 @@ namespace Zodiac
             fraCurrentPage.Navigate(new PageAbout());
         }
 
-        private void ribbtnHelp2_Click(object sender, RoutedEventArgs e)
+        private void ribbtnTabHelp_Click(object sender, RoutedEventArgs e)
         {
             fraCurrentPage.Navigate(new PageHelp());
         }
