@@ -3,7 +3,7 @@ using Zodiac;
 using Zodiac.Code;
 using Zodiac.Lib.Helpers;
 using Zodiac.Lib.Interfaces;
-using WinGeneral = System.Windows;
+using System.Windows;
 
 namespace Zodiac.ViewModels
 {
@@ -15,8 +15,8 @@ namespace Zodiac.ViewModels
     {
         #region Properties
 
-        private WinGeneral.Visibility _LiveActivitiesVisibility = WinGeneral.Visibility.Collapsed;
-        public WinGeneral.Visibility LiveActivitiesVisibility
+        private Visibility _LiveActivitiesVisibility = Visibility.Collapsed;
+        public Visibility LiveActivitiesVisibility
         {
             get { return _LiveActivitiesVisibility; }
             set
@@ -35,8 +35,8 @@ namespace Zodiac.ViewModels
         /// Has no initializer, so it starts as Visibility's default value, Visible, while
         /// StopSignalR and LiveActivitiesVisibility start Collapsed.
         /// </summary>
-        private WinGeneral.Visibility _StartSignalR;
-        public WinGeneral.Visibility StartSignalR
+        private Visibility _StartSignalR;
+        public Visibility StartSignalR
         {
             get { return _StartSignalR; }
             set
@@ -51,8 +51,8 @@ namespace Zodiac.ViewModels
             }
         }
 
-        private WinGeneral.Visibility _StopSignalR = WinGeneral.Visibility.Collapsed;
-        public WinGeneral.Visibility StopSignalR
+        private Visibility _StopSignalR = Visibility.Collapsed;
+        public Visibility StopSignalR
         {
             get { return _StopSignalR; }
             set

@@ -3,7 +3,6 @@ using Zodiac;
 using Zodiac.Code;
 using Zodiac.Lib.Helpers;
 using Zodiac.Lib.Interfaces;
-using WinGeneral = System.Windows;
 
 namespace Zodiac.ViewModels
 {
