@@ -58,7 +58,6 @@ namespace Zodiac.ViewModels
         {
             var form = new MultipartFormDataContent();
             XDocument oReturn = new XDocument();
-            String sResult = String.Empty;
 
             try
             {
@@ -74,8 +73,8 @@ namespace Zodiac.ViewModels
                     form.Add(new StringContent(vmClientLogin.Password), "txtPassword");
                     form.Add(new StringContent(vmBlocks.SelectedSite.AutoNumberSite.ToString()), "txtAutoNumberSite");
 
-                    var HttpContent = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/BlocksGet", form);
-                    oReturn = XDocument.Parse(await HttpContent.Content.ReadAsStringAsync());
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/BlocksGet", form);
+                    oReturn = XDocument.Parse(await oResponse.Content.ReadAsStringAsync());
 
                     // A "success" Return fills the list and "Exception" is logged to the console.
                     // Any other value is shown to the user, with Message as the text and Return as
@@ -139,7 +138,6 @@ namespace Zodiac.ViewModels
         {
             var form = new MultipartFormDataContent();
             XDocument oReturn = new XDocument();
-            String sResult = String.Empty;
 
             try
             {
@@ -154,8 +152,8 @@ namespace Zodiac.ViewModels
                     form.Add(new StringContent(nvcParam["txtBlockName"]), "txtBlockName");
                     form.Add(new StringContent(nvcParam["txtBlockDescription"]), "txtBlockDescription");
 
-                    var HttpContent = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/BlockUpdate", form);
-                    oReturn = XDocument.Parse(await HttpContent.Content.ReadAsStringAsync());
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/BlockUpdate", form);
+                    oReturn = XDocument.Parse(await oResponse.Content.ReadAsStringAsync());
 
                     switch (oReturn.Element("Response").Element("Return").Value)
                     {
@@ -217,7 +215,6 @@ namespace Zodiac.ViewModels
         {
             var form = new MultipartFormDataContent();
             XDocument oReturn = new XDocument();
-            String sResult = String.Empty;
 
             try
             {
@@ -231,19 +228,19 @@ namespace Zodiac.ViewModels
                     form.Add(new StringContent(nvcParam["txtBlockName"]), "txtBlockName");
                     form.Add(new StringContent(nvcParam["txtBlockDescription"]), "txtBlockDescription");
 
-                    var HttpContent = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/BlocksAddNew", form);
-                    oReturn = XDocument.Parse(await HttpContent.Content.ReadAsStringAsync());
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/BlocksAddNew", form);
+                    oReturn = XDocument.Parse(await oResponse.Content.ReadAsStringAsync());
 
                     switch (oReturn.Element("Response").Element("Return").Value)
                     {
                         case "success":
-                            List<XElement> maXElems = oReturn.Element("Response").Element("DocumentElement").Elements("tblBlocks").ToList();
+                            List<XElement> oXElems = oReturn.Element("Response").Element("DocumentElement").Elements("tblBlocks").ToList();
 
                             // Only a single returned row is appended; zero or several rows add
                             // nothing.
-                            if (maXElems.Count == 1)
+                            if (oXElems.Count == 1)
                             {
-                                foreach (XElement oXElem in maXElems)
+                                foreach (XElement oXElem in oXElems)
                                 {
                                     Block oBlock = new Block();
                                     // Uses the ids the server returned, so the new block can be

@@ -64,7 +64,7 @@ namespace Zodiac.ViewModels
         {
             MultipartFormDataContent oMultipartFormDataContent = new MultipartFormDataContent();
             XDocument xDoc = new XDocument();
-            string xResult = string.Empty;
+            string sResult = string.Empty;
             try
             {
                 if (await ZodiacClient.fnCheckConnection() == true)
@@ -80,10 +80,10 @@ namespace Zodiac.ViewModels
                     // throws and is only logged to the console.
                     oMultipartFormDataContent.Add(new StringContent(SelectedSite.AutoNumberSite.ToString()), "txtAutoNumberSite");
 
-                    var jsonResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/BlocksGet", oMultipartFormDataContent);
-                    xResult = await jsonResponse.Content.ReadAsStringAsync();
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/BlocksGet", oMultipartFormDataContent);
+                    sResult = await oResponse.Content.ReadAsStringAsync();
 
-                    xDoc = XDocument.Parse(xResult);
+                    xDoc = XDocument.Parse(sResult);
                     // A reply without Response or Return throws NullReferenceException, which is
                     // caught and logged instead of shown to the user.
                     switch (xDoc.Element("Response").Element("Return").Value)
@@ -159,7 +159,7 @@ namespace Zodiac.ViewModels
         {
             MultipartFormDataContent oMultipartFormDataContent = new MultipartFormDataContent();
             XDocument xDoc = new XDocument();
-            string xResult = string.Empty;
+            string sResult = string.Empty;
             try
             {
                 if (await ZodiacClient.fnCheckConnection() == true)
@@ -176,10 +176,10 @@ namespace Zodiac.ViewModels
                     oMultipartFormDataContent.Add(new StringContent(nvcParam["txtPointName"]), "txtPointName");
                     oMultipartFormDataContent.Add(new StringContent(nvcParam["txtPointDescription"]), "txtPointDescription");
 
-                    var jsonResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/PointUpdate", oMultipartFormDataContent);
-                    xResult = await jsonResponse.Content.ReadAsStringAsync();
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/PointUpdate", oMultipartFormDataContent);
+                    sResult = await oResponse.Content.ReadAsStringAsync();
 
-                    xDoc = XDocument.Parse(xResult);
+                    xDoc = XDocument.Parse(sResult);
                     switch (xDoc.Element("Response").Element("Return").Value)
                     {
                         case "success":
@@ -248,7 +248,7 @@ namespace Zodiac.ViewModels
         {
             MultipartFormDataContent oMultipartFormDataContent = new MultipartFormDataContent();
             XDocument xDoc = new XDocument();
-            string xResult = string.Empty;
+            string sResult = string.Empty;
             try
             {
                 if (await ZodiacClient.fnCheckConnection() == true)
@@ -261,10 +261,10 @@ namespace Zodiac.ViewModels
                     oMultipartFormDataContent.Add(new StringContent(nvcParam["txtPointName"]), "txtPointName");
                     oMultipartFormDataContent.Add(new StringContent(nvcParam["txtPointDescription"]), "txtPointDescription");
 
-                    var jsonResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/PointsAddNew", oMultipartFormDataContent);
-                    xResult = await jsonResponse.Content.ReadAsStringAsync();
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/PointsAddNew", oMultipartFormDataContent);
+                    sResult = await oResponse.Content.ReadAsStringAsync();
 
-                    xDoc = XDocument.Parse(xResult);
+                    xDoc = XDocument.Parse(sResult);
                     switch (xDoc.Element("Response").Element("Return").Value)
                     {
                         case "success":
@@ -331,7 +331,7 @@ namespace Zodiac.ViewModels
         {
             MultipartFormDataContent oMultipartFormDataContent = new MultipartFormDataContent();
             XDocument xDoc = new XDocument();
-            string xResult = string.Empty;
+            string sResult = string.Empty;
             try
             {
                 if (await ZodiacClient.fnCheckConnection() == true)
@@ -347,10 +347,10 @@ namespace Zodiac.ViewModels
                     oMultipartFormDataContent.Add(new StringContent(nvcParam["txtAutoNumberSite"]), "txtAutoNumberSite");
                     oMultipartFormDataContent.Add(new StringContent(nvcParam["txtAutoNumberBlock"]), "txtAutoNumberBlock");
 
-                    var jsonResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/PointsGet", oMultipartFormDataContent);
-                    xResult = await jsonResponse.Content.ReadAsStringAsync();
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/PointsGet", oMultipartFormDataContent);
+                    sResult = await oResponse.Content.ReadAsStringAsync();
 
-                    xDoc = XDocument.Parse(xResult);
+                    xDoc = XDocument.Parse(sResult);
                     switch (xDoc.Element("Response").Element("Return").Value)
                     {
                         case "success":

@@ -93,9 +93,9 @@ namespace Zodiac.ViewModels
             {
                 if ( await ZodiacClient.fnCheckConnection() )
                 {
-                    var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/RolesGet", null );
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/RolesGet", null );
 
-                    doc = XDocument.Parse( await value.Content.ReadAsStringAsync() );
+                    doc = XDocument.Parse( await oResponse.Content.ReadAsStringAsync() );
 
                     if ( doc.Element( "Response" ).Element( "Return" ).Value == "success" )
                     {
@@ -166,18 +166,18 @@ namespace Zodiac.ViewModels
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtEmailAddress" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        using var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/StaffAddNew", form );
+                        using var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/StaffAddNew", form );
 
-                        sResult = await value.Content.ReadAsStringAsync();
+                        sResult = await oResponse.Content.ReadAsStringAsync();
                     }
                     else
                     {
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtUsername" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        using var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountStaffAddNew", form );
+                        using var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountStaffAddNew", form );
 
-                        sResult = await value.Content.ReadAsStringAsync();
+                        sResult = await oResponse.Content.ReadAsStringAsync();
                     }
 
                     doc = XDocument.Parse( sResult );
@@ -231,7 +231,7 @@ namespace Zodiac.ViewModels
                         ostaff = null;
                     }
 
-                    if ( nvcParam["txtRole"] == "Manager" || nvcParam["txtRole"] == "Manager" )
+                    if ( nvcParam["txtRole"] == "Manager" )
                     {
                         fnManagersGet();
                     }
@@ -289,18 +289,18 @@ namespace Zodiac.ViewModels
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtEmailAddress" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/StaffUpdate", form );
+                        var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/StaffUpdate", form );
 
-                        sResult = await value.Content.ReadAsStringAsync();
+                        sResult = await oResponse.Content.ReadAsStringAsync();
                     }
                     else
                     {
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtUsername" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountStaffUpdate", form );
+                        var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountStaffUpdate", form );
 
-                        sResult = await value.Content.ReadAsStringAsync();
+                        sResult = await oResponse.Content.ReadAsStringAsync();
                     }
 
                     doc = XDocument.Parse( sResult );
@@ -410,18 +410,18 @@ namespace Zodiac.ViewModels
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtEmailAddress" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/StaffsGet", form );
+                        var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/StaffsGet", form );
 
-                        sResult = await value.Content.ReadAsStringAsync();
+                        sResult = await oResponse.Content.ReadAsStringAsync();
                     }
                     else
                     {
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtUsername" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountStaffsGet", form );
+                        var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountStaffsGet", form );
 
-                        sResult = await value.Content.ReadAsStringAsync();
+                        sResult = await oResponse.Content.ReadAsStringAsync();
                     }
 
                     doc = XDocument.Parse( sResult );
@@ -523,18 +523,18 @@ namespace Zodiac.ViewModels
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtEmailAddress" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/ManagersGet", form );
+                        var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Clients/ManagersGet", form );
 
-                        sResult = await value.Content.ReadAsStringAsync();
+                        sResult = await oResponse.Content.ReadAsStringAsync();
                     }
                     else
                     {
                         form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtUsername" );
                         form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                        var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountManagersGet", form );
+                        var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Staff/StaffAccountManagersGet", form );
 
-                        sResult = await value.Content.ReadAsStringAsync();
+                        sResult = await oResponse.Content.ReadAsStringAsync();
                     }
 
                     doc = XDocument.Parse( sResult );
@@ -620,9 +620,9 @@ namespace Zodiac.ViewModels
                     form.Add( new StringContent( vmClientLogin.EmailAddress ), "txtEmailAddress" );
                     form.Add( new StringContent( vmClientLogin.Password ), "txtPassword" );
 
-                    var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Purchase/StaffOrderGet", form );
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Purchase/StaffOrderGet", form );
 
-                    doc = XDocument.Parse( await value.Content.ReadAsStringAsync() );
+                    doc = XDocument.Parse( await oResponse.Content.ReadAsStringAsync() );
 
                     switch( doc.Element( "Response" ).Element( "Return" ).Value )
                     {
@@ -760,9 +760,9 @@ namespace Zodiac.ViewModels
                     form.Add( new StringContent( nvcParam["txtUsername"] ), "txtUsername" );
                     form.Add( new StringContent( nvcParam["txtYears"] ), "txtYears" );
 
-                    var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Purchase/StaffInsertOrder", form );
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Purchase/StaffInsertOrder", form );
 
-                    doc = XDocument.Parse( await value.Content.ReadAsStringAsync() );
+                    doc = XDocument.Parse( await oResponse.Content.ReadAsStringAsync() );
 
                     switch ( doc.Element( "Response" ).Element( "Return" ).Value )
                     {
@@ -876,9 +876,9 @@ namespace Zodiac.ViewModels
                     form.Add( new StringContent( nvcParam["txtAutoNumberOrderDetail"]), "txtAutoNumberOrderDetail");
                     form.Add( new StringContent( nvcParam["txtOrderID"]), "txtOrderID");
 
-                    var value = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Purchase/StaffRemoveOrderDetail", form );
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync( ZodiacClient.BaseDomainURL + "/Purchase/StaffRemoveOrderDetail", form );
 
-                    doc = XDocument.Parse( await value.Content.ReadAsStringAsync() );
+                    doc = XDocument.Parse( await oResponse.Content.ReadAsStringAsync() );
 
                     switch( doc.Element( "Response" ).Element( "Return" ).Value )
                     {

@@ -33,10 +33,10 @@ namespace Zodiac.ViewModels
                 if (await ZodiacClient.fnCheckConnection())
                 {
                     // Time Zones
-                    var HttpContent = await ZodiacClient.oHttpClient.PostAsync
+                    var oResponse = await ZodiacClient.oHttpClient.PostAsync
                         (ZodiacClient.BaseDomainURL + "/Clients/TimeZonesGet", null);
 
-                    oReturnTimeZones = XDocument.Parse(await HttpContent.Content.ReadAsStringAsync());
+                    oReturnTimeZones = XDocument.Parse(await oResponse.Content.ReadAsStringAsync());
 
                     // If Response, Return or DocumentElement is missing, Element returns null and
                     // .Value throws; the catch logs it and the rest of the load is skipped.
@@ -60,11 +60,11 @@ namespace Zodiac.ViewModels
                     }
 
                     // Countries
-                    HttpContent = await ZodiacClient.oHttpClient.PostAsync
+                    oResponse = await ZodiacClient.oHttpClient.PostAsync
                         (ZodiacClient.BaseDomainURL + "/Clients/CountriesGet", null);
 
                     // The countries request runs only if the time-zone step did not throw.
-                    oReturnCountries = XDocument.Parse(await HttpContent.Content.ReadAsStringAsync());
+                    oReturnCountries = XDocument.Parse(await oResponse.Content.ReadAsStringAsync());
 
                     if (oReturnCountries.Element("Response").Element("Return").Value == "success")
                     {
