@@ -29,7 +29,7 @@ namespace Zodiac.Views.Dialogs
 
         private async void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            NameValueCollection s = new NameValueCollection();
+            NameValueCollection nvcParam = new NameValueCollection();
             string strMessage = string.Empty;
 
             try
@@ -69,12 +69,12 @@ namespace Zodiac.Views.Dialogs
                 // An empty message means both checks passed.
                 if (strMessage == string.Empty)
                 {
-                    s.Add("txtAutoNumberSite", vmBlocks.SelectedSite.AutoNumberSite.ToString());
-                    s.Add("txtAutoNumberBlock", vmBlocks.SelectedBlock.AutoNumberBlock.ToString());
-                    s.Add("txtBlockName", txtBlockName.Text.Trim());
-                    s.Add("txtBlockDescription", txtBlockDescription.Text.Trim());
+                    nvcParam.Add("txtAutoNumberSite", vmBlocks.SelectedSite.AutoNumberSite.ToString());
+                    nvcParam.Add("txtAutoNumberBlock", vmBlocks.SelectedBlock.AutoNumberBlock.ToString());
+                    nvcParam.Add("txtBlockName", txtBlockName.Text.Trim());
+                    nvcParam.Add("txtBlockDescription", txtBlockDescription.Text.Trim());
 
-                    await vmBlocks.fnBlockUpdate(s);
+                    await vmBlocks.fnBlockUpdate(nvcParam);
 
                     // The dialog closes only after the update completes. If the update throws, the
                     // catch shows the error and the entered values stay in place.
@@ -91,7 +91,7 @@ namespace Zodiac.Views.Dialogs
             }
             finally
             {
-                s = null;
+                nvcParam = null;
                 strMessage = null;
             }
         }

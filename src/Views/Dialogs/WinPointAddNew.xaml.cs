@@ -28,7 +28,7 @@ namespace Zodiac.Views.Dialogs
 
         private async void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            NameValueCollection s = new NameValueCollection();
+            NameValueCollection nvcParam = new NameValueCollection();
             string strMessage = string.Empty;
 
             try
@@ -68,12 +68,12 @@ namespace Zodiac.Views.Dialogs
                 // An empty message means both checks passed.
                 if (strMessage == string.Empty)
                 {
-                    s.Add("txtAutoNumberSite", vmPoints.SelectedSite.AutoNumberSite.ToString());
-                    s.Add("txtAutoNumberBlock", vmPoints.SelectedBlock.AutoNumberBlock.ToString());
-                    s.Add("txtPointName", txtPointName.Text.Trim());
-                    s.Add("txtPointDescription", txtPointDescription.Text.Trim());
+                    nvcParam.Add("txtAutoNumberSite", vmPoints.SelectedSite.AutoNumberSite.ToString());
+                    nvcParam.Add("txtAutoNumberBlock", vmPoints.SelectedBlock.AutoNumberBlock.ToString());
+                    nvcParam.Add("txtPointName", txtPointName.Text.Trim());
+                    nvcParam.Add("txtPointDescription", txtPointDescription.Text.Trim());
 
-                    await vmPoints.fnPointsAddNew(s);
+                    await vmPoints.fnPointsAddNew(nvcParam);
 
                     // The dialog closes only after the add completes. If the add throws, the catch
                     // shows the error and the dialog stays open for another try.
@@ -90,7 +90,7 @@ namespace Zodiac.Views.Dialogs
             }
             finally
             {
-                s = null;
+                nvcParam = null;
                 strMessage = null;
             }
         }

@@ -30,7 +30,7 @@ namespace Zodiac.Views.Dialogs
 
         private async void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            NameValueCollection s = new NameValueCollection();
+            NameValueCollection nvcParam = new NameValueCollection();
             string strMessage = string.Empty;
 
             try
@@ -72,13 +72,13 @@ namespace Zodiac.Views.Dialogs
                 {
                     // The point id goes along with its site and block ids, so the update names the
                     // exact point.
-                    s.Add("txtAutoNumberPoint", vmPoints.SelectedPoint.AutoNumberPoint.ToString());
-                    s.Add("txtAutoNumberSite", vmPoints.SelectedSite.AutoNumberSite.ToString());
-                    s.Add("txtAutoNumberBlock", vmPoints.SelectedBlock.AutoNumberBlock.ToString());
-                    s.Add("txtPointName", txtPointName.Text.Trim());
-                    s.Add("txtPointDescription", txtPointDescription.Text.Trim());
+                    nvcParam.Add("txtAutoNumberPoint", vmPoints.SelectedPoint.AutoNumberPoint.ToString());
+                    nvcParam.Add("txtAutoNumberSite", vmPoints.SelectedSite.AutoNumberSite.ToString());
+                    nvcParam.Add("txtAutoNumberBlock", vmPoints.SelectedBlock.AutoNumberBlock.ToString());
+                    nvcParam.Add("txtPointName", txtPointName.Text.Trim());
+                    nvcParam.Add("txtPointDescription", txtPointDescription.Text.Trim());
 
-                    await vmPoints.fnPointUpdate(s);
+                    await vmPoints.fnPointUpdate(nvcParam);
 
                     // The dialog closes only after the update completes. If the update throws, the
                     // catch shows the error and the entered values stay in place.
@@ -95,7 +95,7 @@ namespace Zodiac.Views.Dialogs
             }
             finally
             {
-                s = null;
+                nvcParam = null;
             }
         }
     }

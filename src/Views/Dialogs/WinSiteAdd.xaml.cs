@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.Windows;
-using UI = System.Windows.Controls;
-using UIMedia = System.Windows.Media;
+using System.Windows.Media;
 using Zodiac.ViewModels;
 
 namespace Zodiac.Views.Dialogs
@@ -28,34 +27,34 @@ namespace Zodiac.Views.Dialogs
         private async void btnSave_Click(object sender, RoutedEventArgs e)
         {
             NameValueCollection nvcData = new NameValueCollection();
-            string str = string.Empty;
+            string sErrors = string.Empty;
 
             try
             {
                 if (string.IsNullOrEmpty(txtSiteName.Text) || string.IsNullOrWhiteSpace(txtSiteName.Text))
                 {
-                    str += "Please enter a name for the Site.\r\n\r\n";
-                    txtSiteName.BorderBrush = UIMedia.Brushes.Red;
+                    sErrors += "Please enter a name for the Site.\r\n\r\n";
+                    txtSiteName.BorderBrush = Brushes.Red;
                 }
                 else
                 {
                     // Clears a red outline left by an earlier failed attempt.
-                    txtSiteName.BorderBrush = UIMedia.Brushes.Gray;
+                    txtSiteName.BorderBrush = Brushes.Gray;
                 }
 
                 if (string.IsNullOrEmpty(txtSiteDescription.Text) || string.IsNullOrWhiteSpace(txtSiteDescription.Text))
                 {
-                    str += "Please enter some description for the Site.\r\n\r\n";
-                    txtSiteDescription.BorderBrush = UIMedia.Brushes.Red;
+                    sErrors += "Please enter some description for the Site.\r\n\r\n";
+                    txtSiteDescription.BorderBrush = Brushes.Red;
                 }
                 else
                 {
-                    txtSiteDescription.BorderBrush = UIMedia.Brushes.Gray;
+                    txtSiteDescription.BorderBrush = Brushes.Gray;
                 }
 
                 // Messages accumulate, so an empty string means both fields passed, and otherwise
                 // both problems are reported together.
-                if (str == string.Empty)
+                if (sErrors == string.Empty)
                 {
                     nvcData.Add("txtSiteName", txtSiteName.Text.Trim());
                     nvcData.Add("txtSiteDescription", txtSiteDescription.Text.Trim());
@@ -68,7 +67,7 @@ namespace Zodiac.Views.Dialogs
                 }
                 else
                 {
-                    MessageBox.Show(str, "Entry Error");
+                    MessageBox.Show(sErrors, "Entry Error");
                 }
             }
             catch (Exception Ex)
@@ -78,7 +77,7 @@ namespace Zodiac.Views.Dialogs
             finally
             {
                 nvcData = null;
-                str = null;
+                sErrors = null;
             }
         }
         #endregion

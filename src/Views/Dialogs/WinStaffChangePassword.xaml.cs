@@ -42,7 +42,7 @@ namespace Zodiac.Views.Dialogs
         private async void btnSave_Click(object sender, RoutedEventArgs e)
         {
             MultipartFormDataContent formDataParams = new MultipartFormDataContent();
-            System.Xml.Linq.XDocument xDocProducts = new XDocument();
+            System.Xml.Linq.XDocument xDocResponse = new XDocument();
 
             string strHTTPResult = string.Empty;
             string strInvalidEntries = string.Empty;
@@ -92,20 +92,20 @@ namespace Zodiac.Views.Dialogs
                         strHTTPResult = await response.Content.ReadAsStringAsync();
                     }
 
-                    xDocProducts = XDocument.Parse(strHTTPResult);
-                    switch (xDocProducts.Element("Response").Element("Return").Value)
+                    xDocResponse = XDocument.Parse(strHTTPResult);
+                    switch (xDocResponse.Element("Response").Element("Return").Value)
                     {
                         case "success":
                             break;
                         case "Exception":
-                            vmConsole.fnConsoleMessageAdd(xDocProducts.Element("Response").Element("Return").Value + "=" + xDocProducts.Element("Response").Element("Message").Value);
+                            vmConsole.fnConsoleMessageAdd(xDocResponse.Element("Response").Element("Return").Value + "=" + xDocResponse.Element("Response").Element("Message").Value);
                             break;
                         default:
-                            MessageBox.Show(xDocProducts.Element("Response").Element("Message").Value, xDocProducts.Element("Response").Element("Return").Value, MessageBoxButton.OK);
+                            MessageBox.Show(xDocResponse.Element("Response").Element("Message").Value, xDocResponse.Element("Response").Element("Return").Value, MessageBoxButton.OK);
                             break;
                     }
 
-                    if (xDocProducts.Element("Response").Element("Return").Value == "success") {
+                    if (xDocResponse.Element("Response").Element("Return").Value == "success") {
                         // **** If password changed successfully then change it in ClientIDFile on client pc and if only authenticating
                         //      at startup the after restart Zodiac, else if changing password the Zodiac is open the close it.
                         vmClientLogin.EmailAddress = txtUsername.Text.Trim();
@@ -130,7 +130,7 @@ namespace Zodiac.Views.Dialogs
                             await ZodiacClient.fnStartup();
                         }
 
-                        MessageBox.Show(xDocProducts.Element("Response").Element("Message").Value, xDocProducts.Element("Response").Element("Return").Value, MessageBoxButton.OK);
+                        MessageBox.Show(xDocResponse.Element("Response").Element("Message").Value, xDocResponse.Element("Response").Element("Return").Value, MessageBoxButton.OK);
                     }
                 }
                 else {
@@ -144,7 +144,7 @@ namespace Zodiac.Views.Dialogs
             }
             finally {
                 formDataParams = null;
-                xDocProducts = null;
+                xDocResponse = null;
                 strHTTPResult = null;
             }
         }

@@ -47,7 +47,7 @@ namespace Zodiac.Views.Dialogs
 
         private async void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            NameValueCollection fsdParams = new NameValueCollection();
+            NameValueCollection nvcParam = new NameValueCollection();
 
             string strInvalidEntries = string.Empty;
             
@@ -111,27 +111,27 @@ namespace Zodiac.Views.Dialogs
                 }
 
                 if (strInvalidEntries == string.Empty) {
-                    fsdParams.Add("txtUsernameSelected", txtUsername.Text.Trim());
-                    fsdParams.Add("txtUserPassword", txtPassword.Password);
-                    fsdParams.Add("txtFirstName", txtFirstName.Text.Trim());
-                    fsdParams.Add("txtLastName", txtLastName.Text.Trim());
-                    fsdParams.Add("txtDescription", txtDescription.Text.Trim());
-                    fsdParams.Add("txtRole", comRole.SelectedValue.ToString());
-                    fsdParams.Add("txtAccountDisabled", comAccountDisabled.SelectedValue.ToString());
+                    nvcParam.Add("txtUsernameSelected", txtUsername.Text.Trim());
+                    nvcParam.Add("txtUserPassword", txtPassword.Password);
+                    nvcParam.Add("txtFirstName", txtFirstName.Text.Trim());
+                    nvcParam.Add("txtLastName", txtLastName.Text.Trim());
+                    nvcParam.Add("txtDescription", txtDescription.Text.Trim());
+                    nvcParam.Add("txtRole", comRole.SelectedValue.ToString());
+                    nvcParam.Add("txtAccountDisabled", comAccountDisabled.SelectedValue.ToString());
                     if (comManager.SelectedValue == null) {
-                        fsdParams.Add("txtManager", " ");
+                        nvcParam.Add("txtManager", " ");
                     }
                     else {
-                        fsdParams.Add("txtManager", comManager.SelectedValue.ToString());
+                        nvcParam.Add("txtManager", comManager.SelectedValue.ToString());
                     }
                     if (chkChangePasswordNextLogin.IsChecked == true) {
-                        fsdParams.Add("txtChangePasswordNextLogin", "Yes");
+                        nvcParam.Add("txtChangePasswordNextLogin", "Yes");
                     }
                     else {
-                        fsdParams.Add("txtChangePasswordNextLogin", "No");
+                        nvcParam.Add("txtChangePasswordNextLogin", "No");
                     }
 
-                    if (await vmStaffs.fnStaffUpdate(fsdParams) == "success") {
+                    if (await vmStaffs.fnStaffUpdate(nvcParam) == "success") {
                         this.Close();
                     }   
                 }
@@ -143,7 +143,7 @@ namespace Zodiac.Views.Dialogs
                 vmConsole.fnConsoleMessageAdd("Exception in Zodiac, WinStaffEdit, [btnSave_Click()] --> " + ex.Message);
             }
             finally {
-                fsdParams = null;
+                nvcParam = null;
                 strInvalidEntries = null;
             }
         }
@@ -155,10 +155,10 @@ namespace Zodiac.Views.Dialogs
                 this.comRole.DisplayMemberPath = "Value";
 
                 if (vmStaffs.lisRoles.Count > 0) {
-                    foreach (var v in vmStaffs.lisRoles) {
-                        KeyValuePair<string, string> kvpThis = new KeyValuePair<string, string>(v, v);
+                    foreach (var sRoleName in vmStaffs.lisRoles) {
+                        KeyValuePair<string, string> kvpThis = new KeyValuePair<string, string>(sRoleName, sRoleName);
                         this.comRole.Items.Add(kvpThis);
-                        if (v == sRole) {
+                        if (sRoleName == sRole) {
                             this.comRole.SelectedItem = kvpThis;
                         }
                     }
