@@ -44,7 +44,7 @@ namespace Zodiac.Views.Dialogs
             MultipartFormDataContent multipartFormData = new MultipartFormDataContent();
             XDocument oResponseDocument = new XDocument();
 
-            string wResult = string.Empty;
+            string sResult = string.Empty;
 
             string sValidationText = string.Empty;
             try
@@ -88,7 +88,7 @@ namespace Zodiac.Views.Dialogs
                         HttpResponseMessage oHttpResponseMessage = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/RotaAssignmentAdd", multipartFormData);
 
                         //Read the Response Data that was returned from Server
-                        wResult = await oHttpResponseMessage.Content.ReadAsStringAsync();
+                        sResult = await oHttpResponseMessage.Content.ReadAsStringAsync();
                     }
                     else
                     {
@@ -106,11 +106,11 @@ namespace Zodiac.Views.Dialogs
                         HttpResponseMessage oHttpResponseMessage = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountRotaAssignmentAdd", multipartFormData);
 
                         //Read the Response Data that was returned from Server
-                        wResult = await oHttpResponseMessage.Content.ReadAsStringAsync();
+                        sResult = await oHttpResponseMessage.Content.ReadAsStringAsync();
                     }
 
                     //Use Linq to XML to convert XML String into XML Collection for individual Field Look-up
-                    oResponseDocument = XDocument.Parse(wResult);
+                    oResponseDocument = XDocument.Parse(sResult);
 
                     //Determine if we were able to Add the Rota Assignment
                     switch (oResponseDocument.Element("Response").Element("Return").Value)
@@ -159,7 +159,6 @@ namespace Zodiac.Views.Dialogs
 
                         default:
                             vmConsole.fnConsoleMessageAdd(oResponseDocument.Element("Response").Element("Return").Value + "=" + oResponseDocument.Element("Response").Element("Message").Value);
-                            KeyValuePair<string, string> oComboItem = new KeyValuePair<string, string>("-0", "No Rota Assignment Data");
                             break;
                     }
 
@@ -182,7 +181,7 @@ namespace Zodiac.Views.Dialogs
                 multipartFormData = null;
                 oResponseDocument = null;
 
-                wResult = null;
+                sResult = null;
 
                 sValidationText = null;
             }

@@ -194,7 +194,7 @@ namespace Zodiac.Views.Dialogs
                                         // A row missing any of these three elements throws here.
                                         // Rows added before it stay in the list, and the rest are
                                         // skipped.
-                                        KeyValuePair<string, string> oPair = new KeyValuePair<string, string>(oBlock.Element("colAutoNumberBlock").Value.ToString(), oBlock.Element("colBlockName").Value + " *** " + oBlock.Element("colBlockDescription").Value);
+                                        KeyValuePair<string, string> oPair = new KeyValuePair<string, string>(oBlock.Element("colAutoNumberBlock").Value, oBlock.Element("colBlockName").Value + " *** " + oBlock.Element("colBlockDescription").Value);
                                         comSelectBlock.Items.Add(oPair);
                                     }
                                 }
@@ -304,7 +304,7 @@ namespace Zodiac.Views.Dialogs
                                 {
                                     foreach (XElement oPoint in lisPoints)
                                     {
-                                        KeyValuePair<string, string> oPair = new KeyValuePair<string, string>(oPoint.Element("colAutoNumberPoint").Value.ToString(), oPoint.Element("colPointName").Value + " *** " + oPoint.Element("colPointDescription").Value);
+                                        KeyValuePair<string, string> oPair = new KeyValuePair<string, string>(oPoint.Element("colAutoNumberPoint").Value, oPoint.Element("colPointName").Value + " *** " + oPoint.Element("colPointDescription").Value);
                                         comSelectPoint.Items.Add(oPair);
                                     }
                                 }

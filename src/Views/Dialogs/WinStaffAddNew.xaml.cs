@@ -11,16 +11,11 @@ namespace Zodiac.Views.Dialogs
 {
     public partial class WinStaffAddNew : Window
     {
-        /// <summary>
-        /// Holds the most recently constructed dialog, replaced each time a new one is built.
-        /// </summary>
-        private static Window oCurrentWindow;
         public WinStaffAddNew()
         {
             try
             {
                 InitializeComponent();
-                oCurrentWindow = this;
                 comAccountDisabled.ItemsSource = vmStaffs.lisAccountDisabled;
                 // These methods contain no await, so they run to completion before the constructor
                 // goes on.

@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using uFCoderMulti;
 using Zodiac.Code;
 using Zodiac.ViewModels;
-using Image = System.Drawing.Image;
 using Brushes = System.Windows.Media.Brushes;
 
 namespace Zodiac.Views.Dialogs
@@ -361,9 +360,9 @@ namespace Zodiac.Views.Dialogs
                                 return;
                             }
 
-                            // Only byte 3 is changed; the other bytes go back as they were read.
-                            byte byte_Auth0_Valu = Convert.ToByte(Int32.Parse("0"));
-                            writedata[3] = byte_Auth0_Valu;
+                            // Only byte 3, AUTH0, is changed (to 0); the other bytes go back as they
+                            // were read.
+                            writedata[3] = 0;
 
                             /*--- Write Auth0 ---*/
                             if (uFCoder.BlockWrite_PK(writedata, NumOfBlock, KeyType, MFAKey) != 0)
