@@ -102,7 +102,6 @@ public partial class PageSchedules
         var form = new MultipartFormDataContent();
         var doc = new XDocument();
 
-        string strReturn = string.Empty;
         int iRequest = ++iScheduleDetailsRequest;
 
         try
@@ -128,7 +127,7 @@ public partial class PageSchedules
 
 
                     var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountScheduleDetailsGet", form);
-                    var jsonResult = await response.Content.ReadAsStringAsync();
+                    var sResponse = await response.Content.ReadAsStringAsync();
 
                     // A reply to an earlier selection is dropped, so two schedules never mix.
                     if (iRequest != iScheduleDetailsRequest)
@@ -136,7 +135,7 @@ public partial class PageSchedules
 
                     // The body is parsed as XML. A non-XML body throws, and a missing Response or
                     // Return element gives a NullReferenceException; both end in the catch below.
-                    doc = XDocument.Parse(jsonResult);
+                    doc = XDocument.Parse(sResponse);
 
                     // Only "success" fills the list; any other Return value only logs
                     // Return=Message.
@@ -154,7 +153,7 @@ public partial class PageSchedules
                                 foreach (var item in lst)
                                 {
 
-                                    var p = new ScheduleDetail
+                                    var oScheduleDetail = new ScheduleDetail
                                     {
                                         AutoNumberScheduleDetail = item.Element("colAutoNumberScheduleDetail").Value,
                                         AutoNumberSchedule = item.Element("colAutoNumberSchedule").Value,
@@ -168,7 +167,7 @@ public partial class PageSchedules
                                         PointName = item.Element("colPointName").Value
                                     };
 
-                                    vmSchedules.obcScheduleDeatails.Add(p);
+                                    vmSchedules.obcScheduleDeatails.Add(oScheduleDetail);
                                 }
                             }
                             
@@ -313,8 +312,6 @@ public partial class PageSchedules
         var form = new MultipartFormDataContent();
         var doc = new XDocument();
 
-        string strReturn = string.Empty;
-
         try
         {
             if (await ZodiacClient.fnCheckConnection())
@@ -340,8 +337,8 @@ public partial class PageSchedules
                         form.Add(new StringContent(vmRotaAssignment.SelectedRotaAssignment.AutoNumberRotaAssignment), "txtAutoNumberRotaAssignment");
 
                         var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountRotaAssignmentRemove", form);
-                        var jsonResult = await response.Content.ReadAsStringAsync();
-                        doc = XDocument.Parse(jsonResult);
+                        var sResponse = await response.Content.ReadAsStringAsync();
+                        doc = XDocument.Parse(sResponse);
 
                         switch (doc.Element("Response").Element("Return").Value)
                         {
@@ -410,7 +407,6 @@ public partial class PageSchedules
         var form = new MultipartFormDataContent();
         var doc = new XDocument();
 
-        string strReturn = string.Empty;
         // A second form is needed because on .NET Framework HttpClient disposes the request
         // content after sending, so the first form cannot be posted again.
         var formAssignment = new MultipartFormDataContent();
@@ -439,9 +435,9 @@ public partial class PageSchedules
                     form.Add(new StringContent(vmRotas.SelectedRota.AutoNumberRota), "txtAutoNumberRota");
 
                     var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountSchedulesGet", form);
-                    var jsonResult = await response.Content.ReadAsStringAsync();
+                    var sResponse = await response.Content.ReadAsStringAsync();
 
-                    doc = XDocument.Parse(jsonResult);
+                    doc = XDocument.Parse(sResponse);
          
                     switch (doc.Element("Response").Element("Return").Value)
                     {
@@ -455,7 +451,7 @@ public partial class PageSchedules
                                 foreach (var item in lst)
                                 {
 
-                                    var p = new Schedule
+                                    var oSchedule = new Schedule
                                     {
                                         AutoNumberSchedule = item.Element("colAutoNumberSchedule").Value,
                                         ScheduleName = item.Element("colScheduleName").Value,
@@ -465,7 +461,7 @@ public partial class PageSchedules
                                         WeekDay = item.Element("colWeekDay").Value
                                     };
 
-                                    vmSchedules.obcSchedules.Add(p);
+                                    vmSchedules.obcSchedules.Add(oSchedule);
                                 }
                             }
 
@@ -489,9 +485,9 @@ public partial class PageSchedules
                     // This request is sent even when the schedules request above failed, because
                     // that switch only logs.
                     var responseAssignment = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountRotaAssignmentsGet", formAssignment);
-                    var jsonResultAssignment = await responseAssignment.Content.ReadAsStringAsync();
+                    var sResponseAssignment = await responseAssignment.Content.ReadAsStringAsync();
 
-                    xmlAssignment = XDocument.Parse(jsonResultAssignment);
+                    xmlAssignment = XDocument.Parse(sResponseAssignment);
 
                     switch (xmlAssignment.Element("Response").Element("Return").Value)
                     {
@@ -506,7 +502,7 @@ public partial class PageSchedules
                                 foreach (var item in lst)
                                 {
 
-                                    var p = new RotaAssignment
+                                    var oRotaAssignment = new RotaAssignment
                                     {
                                         AutoNumberRotaAssignment = item.Element("colAutoNumberRotaAssignment").Value,
                                         AutoNumberRota = item.Element("colAutoNumberRota").Value,
@@ -516,7 +512,7 @@ public partial class PageSchedules
                                         
                                     };
 
-                                    vmRotaAssignment.obcRotaAssignment.Add(p);
+                                    vmRotaAssignment.obcRotaAssignment.Add(oRotaAssignment);
                                 }
                             }
 
@@ -585,7 +581,7 @@ public partial class PageSchedules
 
     private void conmenViewActivities_Click(object sender, RoutedEventArgs e)
     {
-        var nv = new NameValueCollection();
+        var nvcParam = new NameValueCollection();
 
         try
         {
@@ -611,14 +607,14 @@ public partial class PageSchedules
 
             // txtRota is taken from the selected rota, and txtAutoNumberRota from the selected
             // assignment row.
-            nv.Add("txtRota", vmRotas.SelectedRota.AutoNumberRota);
-            nv.Add("txtAutoNumberSchedule", vmSchedules.SelectedSchedule.AutoNumberSchedule);
-            nv.Add("txtAutoNumberRota", vmRotaAssignment.SelectedRotaAssignment.AutoNumberRota);
-            nv.Add("txtUsernameSelected", vmRotaAssignment.SelectedRotaAssignment.Username);
+            nvcParam.Add("txtRota", vmRotas.SelectedRota.AutoNumberRota);
+            nvcParam.Add("txtAutoNumberSchedule", vmSchedules.SelectedSchedule.AutoNumberSchedule);
+            nvcParam.Add("txtAutoNumberRota", vmRotaAssignment.SelectedRotaAssignment.AutoNumberRota);
+            nvcParam.Add("txtUsernameSelected", vmRotaAssignment.SelectedRotaAssignment.Username);
             // First and last names are joined with one space; FirstName "X" and LastName "Y" give
             // "X Y".
-            nv.Add("txtFullName", vmRotaAssignment.SelectedRotaAssignment.FirstName + " " + vmRotaAssignment.SelectedRotaAssignment.LastName);
-            MainWindow.fnShowDialog(new WinActivitys(nv));
+            nvcParam.Add("txtFullName", vmRotaAssignment.SelectedRotaAssignment.FirstName + " " + vmRotaAssignment.SelectedRotaAssignment.LastName);
+            MainWindow.fnShowDialog(new WinActivitys(nvcParam));
 
         }
         catch (Exception ex)
@@ -628,7 +624,7 @@ public partial class PageSchedules
         }
         finally
         {
-            nv = null;
+            nvcParam = null;
         }
     }
 
@@ -668,9 +664,9 @@ public partial class PageSchedules
                 form.Add(new StringContent(vmSchedules.SelectedScheduleDetail.AutoNumberScheduleDetail), "txtAutoNumberScheduleDetail");
 
                 var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountScheduleDetailDelete", form);
-                var jsonResult = await response.Content.ReadAsStringAsync();
+                var sResponse = await response.Content.ReadAsStringAsync();
 
-                doc = XDocument.Parse(jsonResult);
+                doc = XDocument.Parse(sResponse);
 
                 switch (doc.Element("Response").Element("Return").Value)
                 {
@@ -727,8 +723,8 @@ public partial class PageSchedules
 
 
                 var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountScheduleDelete", form);
-                var jsonResult = await response.Content.ReadAsStringAsync();
-                doc = XDocument.Parse(jsonResult);
+                var sResponse = await response.Content.ReadAsStringAsync();
+                doc = XDocument.Parse(sResponse);
 
                 switch (doc.Element("Response").Element("Return").Value)
                 {
@@ -793,9 +789,9 @@ public partial class PageSchedules
                 form.Add(new StringContent(vmRotas.SelectedRota.AutoNumberRota), "txtAutoNumberRota");
 
                 var response = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Staff/StaffAccountRotaDelete", form);
-                var jsonResult = await response.Content.ReadAsStringAsync();
+                var sResponse = await response.Content.ReadAsStringAsync();
 
-                doc = XDocument.Parse(jsonResult);
+                doc = XDocument.Parse(sResponse);
                 switch (doc.Element("Response").Element("Return").Value)
                 {
                     case "success":

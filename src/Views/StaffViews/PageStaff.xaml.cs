@@ -286,7 +286,7 @@ namespace Zodiac.Views.StaffViews
         private async void btnExtend_Click(object sender, RoutedEventArgs e)
         {
             // Place to store extra values.
-            NameValueCollection NewValues = new NameValueCollection();
+            NameValueCollection nvcParam = new NameValueCollection();
 
             try
             {
@@ -298,16 +298,16 @@ namespace Zodiac.Views.StaffViews
                 }
 
                 // Add login details.
-                NewValues.Add("txtEmailAddress", vmClientLogin.EmailAddress);
-                NewValues.Add("txtPassword", vmClientLogin.Password);
+                nvcParam.Add("txtEmailAddress", vmClientLogin.EmailAddress);
+                nvcParam.Add("txtPassword", vmClientLogin.Password);
 
                 // Add staff to extend.
-                NewValues.Add("txtUsername", vmStaffs.SelectedStaff.Username);
+                nvcParam.Add("txtUsername", vmStaffs.SelectedStaff.Username);
                 // The extension length is fixed at one year.
-                NewValues.Add("txtYears", "1");
+                nvcParam.Add("txtYears", "1");
 
                 // Add staff extend to basket process.
-                await vmStaffs.fnStaffAddToBasket(NewValues);
+                await vmStaffs.fnStaffAddToBasket(nvcParam);
             }
             catch (Exception Ex)
             {
