@@ -39,7 +39,7 @@ namespace Zodiac.Views
         {
             System.Net.Http.MultipartFormDataContent form = new System.Net.Http.MultipartFormDataContent();
             System.Xml.Linq.XDocument xDocActivate = new System.Xml.Linq.XDocument();
-            string s = string.Empty;
+            string sResponse = string.Empty;
             string sErrors = string.Empty;
 
             NameValueCollection nvcParam = new NameValueCollection();
@@ -77,10 +77,10 @@ namespace Zodiac.Views
                         // The client names no activation endpoint elsewhere; this one follows its
                         // neighbours /Clients/CreateAccount and /Clients/SetPasswordWithCode.
                         var vResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/ActivateAccount", form);
-                        s = await vResponse.Content.ReadAsStringAsync();
+                        sResponse = await vResponse.Content.ReadAsStringAsync();
                         vResponse.Dispose();
 
-                        xDocActivate = System.Xml.Linq.XDocument.Parse(s);
+                        xDocActivate = System.Xml.Linq.XDocument.Parse(sResponse);
 
                         switch (xDocActivate.Element("Response").Element("Return").Value)
                         {
@@ -125,7 +125,7 @@ namespace Zodiac.Views
             {
                 form = null;
                 xDocActivate = null;
-                s = null;
+                sResponse = null;
                 sErrors = null;
             }
         }

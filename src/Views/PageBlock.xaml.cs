@@ -256,10 +256,10 @@ namespace Zodiac.Views
                             // Walks backwards so RemoveAt only shifts items already checked. With
                             // five points, removing index 3 moves the old index 4 down to 3, which
                             // the loop has already passed.
-                            for (int iBlockIdx = vmPoints.obcPoints.Count - 1; iBlockIdx >= 0; iBlockIdx--)
+                            for (int iPointIdx = vmPoints.obcPoints.Count - 1; iPointIdx >= 0; iPointIdx--)
                             {
                                 // Compares with the block kept before the request, the one deleted.
-                                if (vmPoints.obcPoints[iBlockIdx].AutoNumberBlock == oBlock.AutoNumberBlock) { vmPoints.obcPoints.RemoveAt(iBlockIdx); }
+                                if (vmPoints.obcPoints[iPointIdx].AutoNumberBlock == oBlock.AutoNumberBlock) { vmPoints.obcPoints.RemoveAt(iPointIdx); }
                             }
 
                             // Removing the selected item from the bound collection can change the

@@ -77,7 +77,7 @@ namespace Zodiac.Views
         {
             MultipartFormDataContent form = new MultipartFormDataContent();
             string sPage = "/Clients/ChangeEmailAddressCommit";
-            string s = String.Empty;
+            string sResponse = String.Empty;
             String sError = String.Empty;
             XDocument xDocChangeEmail = new XDocument();
             NameValueCollection nvcParam = new NameValueCollection();
@@ -157,12 +157,12 @@ namespace Zodiac.Views
 
                         // Send data to the server.  This now returns an XML string containing Zodiac's response
                         using HttpResponseMessage vResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + sPage, form);
-                        s = await vResponse.Content.ReadAsStringAsync();
+                        sResponse = await vResponse.Content.ReadAsStringAsync();
                         // XDocument.Parse throws on a reply that is not XML. A missing Response,
                         // Return or Message element makes Element return null, and .Value then
                         // throws. Both cases end in the catch below with no dialog. The using
                         // releases the response on every path.
-                        xDocChangeEmail = XDocument.Parse(s);
+                        xDocChangeEmail = XDocument.Parse(sResponse);
 
                         // Evaluate the response message from the server
                         switch (xDocChangeEmail.Element("Response").Element("Return").Value)
@@ -228,7 +228,7 @@ namespace Zodiac.Views
             {
                 form = null;
                 sPage = null;
-                s = null;
+                sResponse = null;
                 sError = null;
                 xDocChangeEmail = null;
                 nvcParam = null;

@@ -51,8 +51,8 @@ namespace Zodiac.Views
             MultipartFormDataContent formData = new MultipartFormDataContent();
             XDocument xResult = new XDocument();
             String sCheckPassed = string.Empty;
-            String sMessage = string.Empty;
-            XDocument xmlTsv = new XDocument();
+            String sPayLoad = string.Empty;
+            XDocument xCredentialDocument = new XDocument();
             String sPassword = String.Empty;
             NameValueCollection nvcParam = new NameValueCollection();
 
@@ -120,15 +120,15 @@ namespace Zodiac.Views
                                     // The email is trimmed but the password is kept exactly as
                                     // typed, both here and in the request. Escaping keeps
                                     // characters such as < or & from breaking the Login XML.
-                                    sMessage = @"<Login><EmailAddress>" + SecurityElement.Escape(this.txtEmailAddress.Text.Trim()) + @"</EmailAddress><Password>" + SecurityElement.Escape(sPassword) + @"</Password></Login>";
+                                    sPayLoad = @"<Login><EmailAddress>" + SecurityElement.Escape(this.txtEmailAddress.Text.Trim()) + @"</EmailAddress><Password>" + SecurityElement.Escape(sPassword) + @"</Password></Login>";
 
                                     // The credentials file must already exist with a root element.
                                     // Only its PayLoad element is replaced, so other elements are
                                     // kept.
-                                    xmlTsv = XDocument.Load(MainWindow.CredentialData);
-                                    sMessage = ZodiacClient.fnEncrypt(sMessage);
-                                    xmlTsv.Root.SetElementValue("PayLoad", sMessage);
-                                    xmlTsv.Save(MainWindow.CredentialData);
+                                    xCredentialDocument = XDocument.Load(MainWindow.CredentialData);
+                                    sPayLoad = ZodiacClient.fnEncrypt(sPayLoad);
+                                    xCredentialDocument.Root.SetElementValue("PayLoad", sPayLoad);
+                                    xCredentialDocument.Save(MainWindow.CredentialData);
 
                                     // Clients start up before navigating home. Staff do the
                                     // reverse below: navigate, pause one second, start up, then
@@ -172,12 +172,12 @@ namespace Zodiac.Views
                                     {
                                         // The staff username is stored in the EmailAddress
                                         // element, the same element clients use.
-                                        sMessage = @"<Login><EmailAddress>" + SecurityElement.Escape(this.txtEmailAddress.Text.Trim()) + @"</EmailAddress><Password>" + SecurityElement.Escape(sPassword) + @"</Password></Login>";
+                                        sPayLoad = @"<Login><EmailAddress>" + SecurityElement.Escape(this.txtEmailAddress.Text.Trim()) + @"</EmailAddress><Password>" + SecurityElement.Escape(sPassword) + @"</Password></Login>";
 
-                                        xmlTsv = XDocument.Load(MainWindow.CredentialData);
-                                        sMessage = ZodiacClient.fnEncrypt(sMessage);
-                                        xmlTsv.Root.SetElementValue("PayLoad", sMessage);
-                                        xmlTsv.Save(MainWindow.CredentialData);
+                                        xCredentialDocument = XDocument.Load(MainWindow.CredentialData);
+                                        sPayLoad = ZodiacClient.fnEncrypt(sPayLoad);
+                                        xCredentialDocument.Root.SetElementValue("PayLoad", sPayLoad);
+                                        xCredentialDocument.Save(MainWindow.CredentialData);
 
                                         await MainWindow.fnGoToRoot();
 
@@ -219,7 +219,7 @@ namespace Zodiac.Views
                 formData.Dispose();
                 xResult = null;
                 sCheckPassed = null;
-                sMessage = null;
+                sPayLoad = null;
                 nvcParam = null;
             }
         }

@@ -139,26 +139,26 @@ namespace Zodiac.Views
                         switch (xResponse.Element("Response").Element("Return").Value)
                         {
                             case "success":
-                                var xMessages = xResponse.Element("Response").Element("DocumentElement").Elements("tblScheduleDetails").ToList();
-                                if (xMessages.Count > 0)
+                                var xScheduleDetails = xResponse.Element("Response").Element("DocumentElement").Elements("tblScheduleDetails").ToList();
+                                if (xScheduleDetails.Count > 0)
                                 {
-                                    foreach (XElement xElement in xMessages)
+                                    foreach (XElement xElement in xScheduleDetails)
                                     {
-                                        var nSD = new ScheduleDetail();
+                                        var oScheduleDetail = new ScheduleDetail();
                                         // Every col element must be present. A missing one throws
                                         // NullReferenceException partway through the loop, leaving
                                         // the rows added so far in the list.
-                                        nSD.AutoNumberScheduleDetail = xElement.Element("colAutoNumberScheduleDetail").Value;
-                                        nSD.AutoNumberSchedule = xElement.Element("colAutoNumberSchedule").Value;
-                                        nSD.ActionTime = xElement.Element("colActionTime").Value;
-                                        nSD.AuthenticationType = xElement.Element("colAuthenticationType").Value;
-                                        nSD.AutoNumberSite = xElement.Element("colAutoNumberSite").Value;
-                                        nSD.SiteName = xElement.Element("colSiteName").Value;
-                                        nSD.AutoNumberBlock = xElement.Element("colAutoNumberBlock").Value;
-                                        nSD.BlockName = xElement.Element("colBlockName").Value;
-                                        nSD.AutoNumberPoint = xElement.Element("colAutoNumberPoint").Value;
-                                        nSD.PointName = xElement.Element("colPointName").Value;
-                                        vmSchedules.obcScheduleDeatails.Add(nSD);
+                                        oScheduleDetail.AutoNumberScheduleDetail = xElement.Element("colAutoNumberScheduleDetail").Value;
+                                        oScheduleDetail.AutoNumberSchedule = xElement.Element("colAutoNumberSchedule").Value;
+                                        oScheduleDetail.ActionTime = xElement.Element("colActionTime").Value;
+                                        oScheduleDetail.AuthenticationType = xElement.Element("colAuthenticationType").Value;
+                                        oScheduleDetail.AutoNumberSite = xElement.Element("colAutoNumberSite").Value;
+                                        oScheduleDetail.SiteName = xElement.Element("colSiteName").Value;
+                                        oScheduleDetail.AutoNumberBlock = xElement.Element("colAutoNumberBlock").Value;
+                                        oScheduleDetail.BlockName = xElement.Element("colBlockName").Value;
+                                        oScheduleDetail.AutoNumberPoint = xElement.Element("colAutoNumberPoint").Value;
+                                        oScheduleDetail.PointName = xElement.Element("colPointName").Value;
+                                        vmSchedules.obcScheduleDeatails.Add(oScheduleDetail);
                                     }
                                 }
                                 break;
@@ -415,9 +415,9 @@ namespace Zodiac.Views
             // A second, separate form is built for the assignments request because HttpClient on
             // .NET Framework disposes the request content once a send completes, so the first form
             // cannot be posted again.
-            MultipartFormDataContent _form = new MultipartFormDataContent();
+            MultipartFormDataContent formAssignment = new MultipartFormDataContent();
             XDocument xResponse = new XDocument();
-            XDocument _xResponse = new XDocument();
+            XDocument xResponseAssignment = new XDocument();
 
             try
             {
@@ -444,19 +444,19 @@ namespace Zodiac.Views
                         switch (xResponse.Element("Response").Element("Return").Value)
                         {
                             case "success":
-                                var xMessages = xResponse.Element("Response").Element("DocumentElement").Elements("tblSchedules").ToList();
-                                if (xMessages.Count > 0)
+                                var xSchedules = xResponse.Element("Response").Element("DocumentElement").Elements("tblSchedules").ToList();
+                                if (xSchedules.Count > 0)
                                 {
-                                    foreach (XElement xElement in xMessages)
+                                    foreach (XElement xElement in xSchedules)
                                     {
-                                        Schedule nOP = new Schedule();
-                                        nOP.AutoNumberSchedule = xElement.Element("colAutoNumberSchedule").Value;
-                                        nOP.ScheduleName = xElement.Element("colScheduleName").Value;
-                                        nOP.ScheduleDescription = xElement.Element("colScheduleDescription").Value;
-                                        nOP.AutoNumberRota = xElement.Element("colAutoNumberRota").Value;
-                                        nOP.ClientID = xElement.Element("colClientID").Value;
-                                        nOP.WeekDay = xElement.Element("colWeekDay").Value;
-                                        vmSchedules.obcSchedules.Add(nOP);
+                                        Schedule oSchedule = new Schedule();
+                                        oSchedule.AutoNumberSchedule = xElement.Element("colAutoNumberSchedule").Value;
+                                        oSchedule.ScheduleName = xElement.Element("colScheduleName").Value;
+                                        oSchedule.ScheduleDescription = xElement.Element("colScheduleDescription").Value;
+                                        oSchedule.AutoNumberRota = xElement.Element("colAutoNumberRota").Value;
+                                        oSchedule.ClientID = xElement.Element("colClientID").Value;
+                                        oSchedule.WeekDay = xElement.Element("colWeekDay").Value;
+                                        vmSchedules.obcSchedules.Add(oSchedule);
                                     }
                                 }
                                 break;
@@ -471,37 +471,37 @@ namespace Zodiac.Views
 
                         // The assignments request runs even when the schedules request did not
                         // return "success".
-                        _form.Add(new StringContent(vmClientLogin.ClientID), "txtClientID");
-                        _form.Add(new StringContent(vmClientLogin.EmailAddress), "txtEmailAddress");
-                        _form.Add(new StringContent(vmClientLogin.Password), "txtPassword");
-                        _form.Add(new StringContent(vmRotas.SelectedRota.AutoNumberRota), "txtAutoNumberRota");
-                        _xResponse = XDocument.Parse(await (await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/RotaAssignmentsGet", _form)).Content.ReadAsStringAsync());
+                        formAssignment.Add(new StringContent(vmClientLogin.ClientID), "txtClientID");
+                        formAssignment.Add(new StringContent(vmClientLogin.EmailAddress), "txtEmailAddress");
+                        formAssignment.Add(new StringContent(vmClientLogin.Password), "txtPassword");
+                        formAssignment.Add(new StringContent(vmRotas.SelectedRota.AutoNumberRota), "txtAutoNumberRota");
+                        xResponseAssignment = XDocument.Parse(await (await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/RotaAssignmentsGet", formAssignment)).Content.ReadAsStringAsync());
 
-                        switch (_xResponse.Element("Response").Element("Return").Value)
+                        switch (xResponseAssignment.Element("Response").Element("Return").Value)
                         {
                             case "success":
-                                var xMessages = _xResponse.Element("Response").Element("DocumentElement").Elements("tblRotaAssignments").ToList();
-                                if (xMessages.Count > 0)
+                                var xRotaAssignments = xResponseAssignment.Element("Response").Element("DocumentElement").Elements("tblRotaAssignments").ToList();
+                                if (xRotaAssignments.Count > 0)
                                 {
-                                    foreach (XElement xElement in xMessages)
+                                    foreach (XElement xElement in xRotaAssignments)
                                     {
-                                        RotaAssignment nRA = new RotaAssignment();
+                                        RotaAssignment oRotaAssignment = new RotaAssignment();
                                         // Each tblRotaAssignments row must hold all five col
                                         // elements, or the loop throws and stops.
-                                        nRA.AutoNumberRotaAssignment = xElement.Element("colAutoNumberRotaAssignment").Value;
-                                        nRA.AutoNumberRota = xElement.Element("colAutoNumberRota").Value;
-                                        nRA.Username = xElement.Element("colUsername").Value;
-                                        nRA.FirstName = xElement.Element("colFirstName").Value;
-                                        nRA.LastName = xElement.Element("colLastName").Value;
-                                        vmRotaAssignment.obcRotaAssignment.Add(nRA);
+                                        oRotaAssignment.AutoNumberRotaAssignment = xElement.Element("colAutoNumberRotaAssignment").Value;
+                                        oRotaAssignment.AutoNumberRota = xElement.Element("colAutoNumberRota").Value;
+                                        oRotaAssignment.Username = xElement.Element("colUsername").Value;
+                                        oRotaAssignment.FirstName = xElement.Element("colFirstName").Value;
+                                        oRotaAssignment.LastName = xElement.Element("colLastName").Value;
+                                        vmRotaAssignment.obcRotaAssignment.Add(oRotaAssignment);
                                     }
                                 }
                                 break;
                             case "Exception":
-                                vmConsole.fnConsoleMessageAdd($"{_xResponse.Element("Response").Element("Return").Value}={_xResponse.Element("Response").Element("Message").Value}");
+                                vmConsole.fnConsoleMessageAdd($"{xResponseAssignment.Element("Response").Element("Return").Value}={xResponseAssignment.Element("Response").Element("Message").Value}");
                                 break;
                             default:
-                                vmConsole.fnConsoleMessageAdd($"{_xResponse.Element("Response").Element("Return").Value}={_xResponse.Element("Response").Element("Message").Value}");
+                                vmConsole.fnConsoleMessageAdd($"{xResponseAssignment.Element("Response").Element("Return").Value}={xResponseAssignment.Element("Response").Element("Message").Value}");
                                 break;
                         }
                     }
@@ -519,8 +519,8 @@ namespace Zodiac.Views
             {
                 form = null;
                 xResponse = null;
-                _form = null;
-                _xResponse = null;
+                formAssignment = null;
+                xResponseAssignment = null;
             }
         }
 

@@ -34,7 +34,7 @@ namespace Zodiac.Views
         {
             System.Net.Http.MultipartFormDataContent form = new System.Net.Http.MultipartFormDataContent();
             System.Xml.Linq.XDocument xDocSavePassword = new System.Xml.Linq.XDocument();
-            string s = string.Empty;
+            string sResponse = string.Empty;
             string sErrors = string.Empty;
 
             NameValueCollection nvcParam = new NameValueCollection();
@@ -80,11 +80,11 @@ namespace Zodiac.Views
                         form.Add(new System.Net.Http.StringContent(txtPinCode.Text), "txtResetCode");
 
                         var vResponse = await ZodiacClient.oHttpClient.PostAsync(ZodiacClient.BaseDomainURL + "/Clients/SetPasswordWithCode", form);
-                        s = await vResponse.Content.ReadAsStringAsync();
+                        sResponse = await vResponse.Content.ReadAsStringAsync();
                         // The response is disposed only after its body has been read into s.
                         vResponse.Dispose();
 
-                        xDocSavePassword = System.Xml.Linq.XDocument.Parse(s);
+                        xDocSavePassword = System.Xml.Linq.XDocument.Parse(sResponse);
 
                         // Reads Response/Return. If the body is not XML or either element is
                         // missing, an exception is thrown and only logged to the console by the
@@ -137,7 +137,7 @@ namespace Zodiac.Views
             {
                 form = null;
                 xDocSavePassword = null;
-                s = null;
+                sResponse = null;
                 sErrors = null;
             }
         }
