@@ -30,15 +30,9 @@ namespace Zodiac.Views
 		private async void btnSavePassword_Click(object sender, RoutedEventArgs e)
 		{
 			MultipartFormDataContent form = new MultipartFormDataContent();
-			_ = string.Empty;
 			string sError = string.Empty;
 			XDocument oResponse = new XDocument();
-			System.Collections.Specialized.NameValueCollection arrBodyInfo = new System.Collections.Specialized.NameValueCollection();
-			_ = new XDocument();
 			string sEncryptedPayload = string.Empty;
-			string sXmlTemp = string.Empty;
-			_ = new XDocument();
-			string TargetFile = string.Empty;
 			try
 			{
                 if (await ZodiacClient.fnCheckConnection() == true)
@@ -46,7 +40,7 @@ namespace Zodiac.Views
 					if (string.IsNullOrEmpty(txtEmailAddress.Text) || string.IsNullOrWhiteSpace(txtEmailAddress.Text))
 					{
 						txtEmailAddress.BorderBrush = Brushes.Red;
-						sError = sError + "Please type in your current email address." + (char)13 + (char)10;
+						sError = sError + "Please type in your current email address.\r\n";
 					}
 					else if (ZodiacClient.fnIsValidEmail(txtEmailAddress.Text) == true)
 					{
@@ -55,13 +49,13 @@ namespace Zodiac.Views
 					else
 					{
 						txtEmailAddress.BorderBrush = Brushes.Red;
-						sError = sError + "Please type a valid current email address." + (char)13 + (char)10;
+						sError = sError + "Please type a valid current email address.\r\n";
 					}
 
 					if (string.IsNullOrEmpty(txtPasswordCurrent.Password) || string.IsNullOrWhiteSpace(txtPasswordCurrent.Password))
 					{
 						txtPasswordCurrent.BorderBrush = Brushes.Red;
-						sError = sError + "Please type in your current password." + (char)13 + (char)10;
+						sError = sError + "Please type in your current password.\r\n";
 					}
 					else
 					{
@@ -71,7 +65,7 @@ namespace Zodiac.Views
 					if (string.IsNullOrEmpty(txtPasswordNew1.Password) || string.IsNullOrWhiteSpace(txtPasswordNew1.Password))
 					{
 						txtPasswordNew1.BorderBrush = Brushes.Red;
-						sError = sError + "Please type in your new password." + (char)13 + (char)10;
+						sError = sError + "Please type in your new password.\r\n";
 					}
                     else if (string.Equals(txtPasswordNew1.Password, txtPasswordNew2.Password) == true)
 					{
@@ -82,7 +76,7 @@ namespace Zodiac.Views
 					{
 						txtPasswordNew1.BorderBrush = Brushes.Red;
 						txtPasswordNew2.BorderBrush = Brushes.Red;
-						sError = sError + "New Password and Retype New Password do not match." + (char)13 + (char)10;
+						sError = sError + "New Password and Retype New Password do not match.\r\n";
 					}
 
 					// Each failed check appends one CRLF-ended line, so an empty string means
@@ -112,10 +106,10 @@ namespace Zodiac.Views
 													"</Login>";
 								// The credential file must already exist with a root element;
 								// SetElementValue replaces PayLoad or adds it if absent.
-								XDocument Credentials = XDocument.Load(MainWindow.CredentialData);
+								XDocument xCredentials = XDocument.Load(MainWindow.CredentialData);
 								sEncryptedPayload = ZodiacClient.fnEncrypt(sEncryptedPayload);
-								Credentials.Root.SetElementValue("PayLoad", sEncryptedPayload);
-								Credentials.Save(MainWindow.CredentialData);
+								xCredentials.Root.SetElementValue("PayLoad", sEncryptedPayload);
+								xCredentials.Save(MainWindow.CredentialData);
 
 								vmClientLogin.EmailAddress = this.txtEmailAddress.Text;
 								vmClientLogin.Password = this.txtPasswordNew1.Password;

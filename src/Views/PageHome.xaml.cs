@@ -33,7 +33,6 @@ namespace Zodiac.Views
             // hub callbacks appear without any refresh.
             lisFieldStaff.ItemsSource = vmActivity.obcFieldPersonnel;
             this.DataContext = MainWindow.oPageHomeViewModel;
-            oPageHome.DataContext = MainWindow.oPageHomeViewModel;
         }
 
         private void oTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e) { }

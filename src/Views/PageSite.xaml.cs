@@ -28,9 +28,7 @@ namespace Zodiac.Views
         {
             try
             {
-                WinSiteAdd win = new WinSiteAdd();
-
-                MainWindow.fnShowDialog(win);
+                MainWindow.fnShowDialog(new WinSiteAdd());
             }
             catch (Exception ex)
             {
@@ -67,9 +65,7 @@ namespace Zodiac.Views
                 }
                 else
                 {
-                    WinSiteEdit win = new WinSiteEdit();
-
-                    MainWindow.fnShowDialog(win);
+                    MainWindow.fnShowDialog(new WinSiteEdit());
                 }
             }
             catch (Exception ex)
