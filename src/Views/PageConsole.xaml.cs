@@ -5,7 +5,7 @@ using Zodiac.ViewModels;
 namespace Zodiac.Views
 {
     /// <summary>
-    /// PageConsole.xaml 的交互逻辑
+    /// Interaction logic for PageConsole.xaml
     /// </summary>
     public partial class PageConsole : Page
     {
